@@ -1,0 +1,12 @@
+namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
+
+{
+    internal class MonthValue
+
+    {
+
+        public decimal Betrag { get; set; }
+
+    }
+
+}

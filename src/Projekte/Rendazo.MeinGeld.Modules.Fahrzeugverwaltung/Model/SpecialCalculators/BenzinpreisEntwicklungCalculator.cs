@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
+using Rendazo.MeinGeld.Services.PocoEntities;
+using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
+
+// ReSharper disable once CheckNamespace
+namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
+{
+    public class BenzinpreisEntwicklungCalculator
+   {
+      public IAuswertungFahrzeugeCollectedData GetData(FahrzeugVerwaltungCalcEngine calcEngine, int fahrzeugOrKraftstoffId,
+                              DateTime? startDate, DateTime? endDate, bool isKraftstoff)
+      {
+         if (calcEngine == null || startDate == null || endDate == null)
+         {
+            return new CollectedDataClass();
+         }
+         var data = calcEngine.GetBenzinPreisEntwicklung(fahrzeugOrKraftstoffId, startDate.Value, endDate.Value, isKraftstoff).ToList();
+
+         var collectedData = new CollectedDataClass();
+         collectedData.AddData(data);
+         collectedData.SortData(p => p.AbrechungsTag);
+         return collectedData;
+      }
+   }
+
+   class AuswertungFahrzeugeCollectedData : IAuswertungFahrzeugeCollectedData
+   {
+      public AuswertungFahrzeugeCollectedData()
+      {
+         Data = new List<IAuswertungFahrzeuge>();
+         ExtraData = new List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten>();
+         UebersichtVerbrauchKostenData = new List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten>();
+      }
+
+
+      public List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> ExtraData { get; private set; }
+      public List<IAuswertungFahrzeuge> Data { get; private set; }
+
+      public void SortData<TKey>(Func<IAuswertungFahrzeuge, TKey> keySelector)
+      {
+         Data = Data.OrderBy(keySelector).ToList();
+      }
+
+
+      public void AddData(System.Collections.Generic.IEnumerable<IAuswertungFahrzeuge> data)
+      {
+         Data.AddRange(data);
+      }
+
+      public void AddExtraData(System.Collections.Generic.IEnumerable<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> extraData)
+      {
+         ExtraData.AddRange(extraData);
+      }
+
+      public List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> UebersichtVerbrauchKostenData { get; private set; }
+      public void AddUebersichtVerbrauchKostenData(System.Collections.Generic.IEnumerable<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> uebersichtVerbrauchKostenData)
+      {
+         UebersichtVerbrauchKostenData.AddRange(uebersichtVerbrauchKostenData);
+      }
+   }
+}

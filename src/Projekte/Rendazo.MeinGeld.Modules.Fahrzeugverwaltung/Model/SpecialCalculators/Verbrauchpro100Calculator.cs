@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
+using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
+
+// ReSharper disable once CheckNamespace
+namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
+{
+    public class Verbrauchpro100Calculator
+   {
+      public IAuswertungFahrzeugeCollectedData GetData(FahrzeugVerwaltungCalcEngine calcEngine, int fahrzeugId,
+                             DateTime? startDate, DateTime? endDate)
+      {
+         if (calcEngine == null || startDate == null || endDate == null)
+         {
+            return new CollectedDataClass();
+         }
+         var data = calcEngine.GetVerbrauchpro100(fahrzeugId, startDate.Value, endDate.Value).ToList();
+
+         var collectedData = new CollectedDataClass();
+         collectedData.AddData(data);
+         collectedData.SortData(p => p.AbrechungsTag);
+         return collectedData;
+      }
+
+
+   }
+}
