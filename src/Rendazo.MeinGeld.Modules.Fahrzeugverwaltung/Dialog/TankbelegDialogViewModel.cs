@@ -13,7 +13,6 @@ using Rendazo.MeinGeld.Services.Dialogs.KontoAuswahlDialog;
 using Rendazo.MeinGeld.Services.Hinweise;
 using Rendazo.MeinGeld.Services.Interfaces;
 using Rendazo.MeinGeld.Services.PocoEntities;
-using Rendazo.MeinGeld.Services.SharedUI.ViewModel;
 using Rendazo.Utils.Classes;
 using Microsoft.Practices.Prism.Commands;
 using Rendazo.MeinGeld.DatabaseAccess.UnitOfWorkInterfaces;

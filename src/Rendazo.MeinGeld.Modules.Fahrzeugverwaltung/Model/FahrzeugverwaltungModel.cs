@@ -13,15 +13,13 @@ using Rendazo.MeinGeld.Services.Base.Enums;
 using Rendazo.MeinGeld.Services.Configurations;
 using Rendazo.MeinGeld.Services.Export;
 using Rendazo.MeinGeld.Services.FileAccess;
-using Rendazo.MeinGeld.Services.FileAccess.Interfaces;
 using Rendazo.MeinGeld.Services.Interface;
 using Rendazo.MeinGeld.Services.LicenseAccess;
 using Rendazo.MeinGeld.Services.PocoEntities;
-using Rendazo.MeinGeld.Services.PocoEntities.Interface;
 using Rendazo.MeinGeld.Services.Dialogs.PrintPreview;
 using Rendazo.MeinGeld.Services.Interfaces;
 using Rendazo.MeinGeld.Services.PocoEntitiesInterfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using DevExpress.XtraPrinting;
 using Rendazo.MeinGeld.Services.Hinweise;
 using System.Diagnostics;
@@ -241,7 +239,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
                 Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
             };
 
-            using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(createNew: true, fromMobse: false, CreateAndSaveTankbeleg))
+            using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(isNew: true, forMobse: false, CreateAndSaveTankbeleg))
             {
                 tankbelegDialogViewModel.Init(FahrzeugRepository.GetAll(), fahrzeug);
                 var result = popupService.ShowViewModelInDialog(tankbelegDialogViewModel, popupArgs);
@@ -528,7 +526,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
                 };
                 var fahrzeug = FahrzeugRepository.FirstOrDefault(f => f.VDAutoTypID == tankbeleg.FahrzeugID);
                 if (fahrzeug == null) return false;
-                using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(createNew: true, fromMobse: true))
+                using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(isNew: true, forMobse: true))
                 {
                     tankbelegDialogViewModel.Init(FahrzeugRepository.GetAll(), fahrzeug);
                     if (tankbeleg.GesamtPreis.HasValue)

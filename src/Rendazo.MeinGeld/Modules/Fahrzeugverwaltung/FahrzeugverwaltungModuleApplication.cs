@@ -24,7 +24,8 @@ using Rendazo.Utils.Classes;
 using Rendazo.Utils.Interfaces;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
