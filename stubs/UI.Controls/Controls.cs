@@ -6,43 +6,6 @@ using System.Windows.Input;
 
 namespace Rendazo.UI.Controls
 {
-    public class RendazoTextBox : TextBox
-    {
-    }
-
-    public class RendazoButton : Button
-    {
-    }
-
-    /// <summary>Ein editierbares Eingabefeld mit einer Auswahlliste seiner Einträge.</summary>
-    public class RendazoAutoCompleteTextBox : ComboBox
-    {
-        public RendazoAutoCompleteTextBox()
-        {
-            IsEditable = true;
-            IsTextSearchEnabled = true;
-        }
-
-        public bool OpenPopup
-        {
-            get => IsDropDownOpen;
-            set => IsDropDownOpen = value;
-        }
-    }
-
-    public static class FocusHelper
-    {
-        public static void Focus(UIElement element)
-        {
-            if (element == null)
-            {
-                return;
-            }
-            element.Focus();
-            Keyboard.Focus(element as IInputElement);
-        }
-    }
-
     /// <summary>Datentabelle; VisibleItems sind die Zeilen in der angezeigten (sortierten) Reihenfolge.</summary>
     public class RendazoDataGridExt : DataGrid
     {
