@@ -10,6 +10,11 @@ using Rendazo.MeinGeld.Services.BaseClasses;
 
 namespace Rendazo.MeinGeld.Services.Dialogs.GridColumnChooserDialog
 {
+    /// <summary>Das Fenster, das der Host als Popup "GridColumnChooserDialog" registriert.</summary>
+    public class GridColumnChooserDialogView : Rendazo.ApplicationModel.Controls.WindowExtHost
+    {
+    }
+
     public class GridColumnChooserViewModel : IDisposable
     {
         public GridColumnChooserViewModel(IEnumerable<GridSettingItemV2> columns, bool showAll)
