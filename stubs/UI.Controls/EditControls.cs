@@ -16,10 +16,34 @@ namespace Rendazo.UI.Controls
     /// <summary>Ein editierbares Eingabefeld mit einer Auswahlliste seiner Einträge.</summary>
     public class RendazoAutoCompleteTextBox : ComboBox
     {
+        public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register(nameof(MaxLength), typeof(int),
+            typeof(RendazoAutoCompleteTextBox), new PropertyMetadata(0, (d, e) => ((RendazoAutoCompleteTextBox)d).SetMaxLength()));
+
         public RendazoAutoCompleteTextBox()
         {
             IsEditable = true;
             IsTextSearchEnabled = true;
+        }
+
+        /// <summary>Die höchste Zahl der Zeichen im Eingabefeld (0: unbegrenzt).</summary>
+        public int MaxLength
+        {
+            get => (int)GetValue(MaxLengthProperty);
+            set => SetValue(MaxLengthProperty, value);
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            SetMaxLength();
+        }
+
+        private void SetMaxLength()
+        {
+            if (GetTemplateChild("PART_EditableTextBox") is TextBox textBox)
+            {
+                textBox.MaxLength = MaxLength;
+            }
         }
 
         public bool OpenPopup
