@@ -273,11 +273,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
                     if (isFirst)
                     {
                         isFirst = false;
+                        totalKmToCalculate = vdAutoBenzin.KilometerGesamt ?? 0;
                         isSecond = true;
                     }
                     else if (isSecond)
                     {
-                        totalKmToCalculate = vdAutoBenzin.KilometerGesamt ?? 0;
                         isSecond = false;
                         totalPriceToCalculate += vdAutoBenzin.GesamtPreis ?? 0;
                     }

@@ -58,6 +58,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                 new PopupService<FahrzeugDialogView>());
             container.RegisterInstance<IPopupService>("TankbelegDialog",
                 new PopupService<TankbelegDialogView>());
+            container.RegisterType<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge.IAuswertungFahrzeugCalculator, AuswertungFahrzeugCalculator>();
 
             var fileAccess = container.Resolve<IFileAccess>();
             fileAccess.FileEvent += OnFileEvent_Changed;
