@@ -82,9 +82,16 @@ namespace Rendazo.MeinGeld.DatabaseAccess
             return new T();
         }
 
-        /// <summary>Im Speicher ist jede Änderung sofort gehalten; es bleibt nichts zu schreiben.</summary>
+        /// <summary>Im Speicher ist jede Änderung sofort gehalten; es bleibt, den gebundenen Ansichten Bescheid zu geben.</summary>
         public void Save()
         {
+            foreach (IEnumerable<PocoBase> repository in _repositories.Values)
+            {
+                foreach (var entity in repository)
+                {
+                    entity.OnSaved();
+                }
+            }
         }
     }
 

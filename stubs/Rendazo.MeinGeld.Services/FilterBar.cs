@@ -63,11 +63,18 @@ namespace Rendazo.MeinGeld.Services.FilterService.ViewModels
         /// <summary>Die auswählbaren Fahrzeuge.</summary>
         public IEnumerable<FahrzeugWithKraftstoff> Fahrzeuge => _fahrzeuge.Select(f => new FahrzeugWithKraftstoff(f)).ToList();
 
-        /// <summary>Das ausgewählte Fahrzeug; eine Auswahl in der Leiste löst FilterBarItemChanged aus.</summary>
+        /// <summary>Das ausgewählte Fahrzeug; eine Auswahl in der Leiste löst FilterBarItemChanged aus.
+        /// Die Leiste selbst wählt kein Fahrzeug ab (null, während die Liste neu gefüllt wird).</summary>
         public FahrzeugWithKraftstoff SelectedFahrzeug
         {
             get => _selectedFahrzeug;
-            set => SetFilter(FilterTypes.Fahrzeug, value?.Fahrzeug, true);
+            set
+            {
+                if (value != null)
+                {
+                    SetFilter(FilterTypes.Fahrzeug, value.Fahrzeug, true);
+                }
+            }
         }
 
         /// <param name="fahrzeuge">Die Fahrzeuge, aus denen gewählt wird.</param>

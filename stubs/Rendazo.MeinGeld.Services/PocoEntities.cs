@@ -37,9 +37,17 @@ namespace Rendazo.MeinGeld.Services.PocoEntitiesInterfaces
 namespace Rendazo.MeinGeld.Services.PocoEntities
 {
     /// <summary>Basis der Entitäten; UnitOfWork ist gesetzt, sobald die Entität einem Repository hinzugefügt wurde.</summary>
-    public abstract class PocoBase
+    public abstract class PocoBase : System.ComponentModel.INotifyPropertyChanged
     {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         public IUnitOfWork UnitOfWork { get; set; }
+
+        /// <summary>Nach dem Speichern: jeder Wert kann sich geändert haben, gebundene Ansichten lesen neu.</summary>
+        internal void OnSaved()
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(string.Empty));
+        }
 
         protected internal virtual void OnDeleted()
         {
@@ -81,6 +89,15 @@ namespace Rendazo.MeinGeld.Services.PocoEntities
         public DateTime? Kaufdatum { get; set; }
 
         public ObservableCollection<VDAutoBenzin> VDAutoBenzins { get; } = new ObservableCollection<VDAutoBenzin>();
+
+        /// <summary>Mit dem Fahrzeug werden seine Tankbelege gelöscht.</summary>
+        protected internal override void OnDeleted()
+        {
+            foreach (var beleg in VDAutoBenzins.ToList())
+            {
+                UnitOfWork?.GetRepository<VDAutoBenzin>().Delete(beleg);
+            }
+        }
 
         public override string ToString() => Name;
     }

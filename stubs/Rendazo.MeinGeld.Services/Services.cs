@@ -148,9 +148,11 @@ namespace Rendazo.MeinGeld.Services.LicenseAccess
 
 namespace Rendazo.MeinGeld.Services.BaseClasses
 {
-    /// <summary>Ein Eintrag der konfigurierbaren Toolbar.</summary>
-    public class CustomizableBaseItem
+    /// <summary>Ein Eintrag der konfigurierbaren Toolbar; die Toolbar folgt seiner Sichtbarkeit.</summary>
+    public class CustomizableBaseItem : System.ComponentModel.INotifyPropertyChanged
     {
+        private bool _isVisible;
+
         public CustomizableBaseItem(string module, bool isVisible, string name)
         {
             Module = module;
@@ -162,7 +164,20 @@ namespace Rendazo.MeinGeld.Services.BaseClasses
 
         public string Name { get; }
 
-        public bool IsVisible { get; set; }
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public bool IsVisible
+        {
+            get => _isVisible;
+            set
+            {
+                if (value != _isVisible)
+                {
+                    _isVisible = value;
+                    PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(IsVisible)));
+                }
+            }
+        }
 
         public string DisplayHeader { get; set; }
 

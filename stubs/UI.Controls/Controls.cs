@@ -1,27 +1,224 @@
 // Stand-in for the MeinGeld host's UI.Controls (Rendazo.UI.Controls): the text boxes, buttons and grids the module's views use.
 using System.Collections;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
+using Rendazo.UI.Controls.Classes;
 
 namespace Rendazo.UI.Controls
 {
-    /// <summary>Datentabelle; VisibleItems sind die Zeilen in der angezeigten (sortierten) Reihenfolge.</summary>
+    /// <summary>Datentabelle: Spalten aus ColumnSettings, Auswahl mit SelectedItemsList abgeglichen;
+    /// VisibleItems sind die Zeilen in der angezeigten (sortierten) Reihenfolge.</summary>
     public class RendazoDataGridExt : DataGrid
     {
+        public static readonly DependencyProperty ColumnSettingsProperty = DependencyProperty.Register(
+            nameof(ColumnSettings), typeof(RendazoGridColumnSettings), typeof(RendazoDataGridExt),
+            new PropertyMetadata(null, (d, e) => ((RendazoDataGridExt)d).OnColumnSettingsChanged((RendazoGridColumnSettings)e.OldValue)));
+
+        public static readonly DependencyProperty SelectedItemsListProperty = DependencyProperty.Register(
+            nameof(SelectedItemsList), typeof(IList), typeof(RendazoDataGridExt),
+            new PropertyMetadata(null, (d, e) => ((RendazoDataGridExt)d).OnSelectedItemsListChanged((IList)e.OldValue)));
+
+        public static readonly DependencyProperty ItemToFocusProperty = DependencyProperty.Register(
+            nameof(ItemToFocus), typeof(object), typeof(RendazoDataGridExt),
+            new PropertyMetadata(null, (d, e) => ((RendazoDataGridExt)d).OnItemToFocusChanged()));
+
+        private bool _abgleich;
+
+        public RendazoDataGridExt()
+        {
+            AutoGenerateColumns = false;
+        }
+
         public IEnumerable VisibleItems => Items;
+
+        /// <summary>Die Spalten; angezeigt werden die sichtbaren, nach Position geordnet.</summary>
+        public RendazoGridColumnSettings ColumnSettings
+        {
+            get => (RendazoGridColumnSettings)GetValue(ColumnSettingsProperty);
+            set => SetValue(ColumnSettingsProperty, value);
+        }
+
+        /// <summary>Die Liste der ausgewählten Zeilen, in beide Richtungen mit der Auswahl abgeglichen.</summary>
+        public IList SelectedItemsList
+        {
+            get => (IList)GetValue(SelectedItemsListProperty);
+            set => SetValue(SelectedItemsListProperty, value);
+        }
+
+        /// <summary>Die Zeile, zu der geblättert wird.</summary>
+        public object ItemToFocus
+        {
+            get => GetValue(ItemToFocusProperty);
+            set => SetValue(ItemToFocusProperty, value);
+        }
+
+        protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
+        {
+            base.OnItemsSourceChanged(oldValue, newValue);
+            AuswahlUebernehmen();
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+
+            if (_abgleich || SelectedItemsList == null)
+            {
+                return;
+            }
+
+            _abgleich = true;
+            try
+            {
+                foreach (var item in e.RemovedItems)
+                {
+                    SelectedItemsList.Remove(item);
+                }
+                foreach (var item in e.AddedItems)
+                {
+                    if (!SelectedItemsList.Contains(item))
+                    {
+                        SelectedItemsList.Add(item);
+                    }
+                }
+            }
+            finally
+            {
+                _abgleich = false;
+            }
+        }
+
+        private void OnColumnSettingsChanged(RendazoGridColumnSettings alt)
+        {
+            foreach (var spalte in alt ?? Enumerable.Empty<GridSettingItem>())
+            {
+                spalte.PropertyChanged -= OnColumnSettingChanged;
+            }
+            foreach (var spalte in ColumnSettings ?? Enumerable.Empty<GridSettingItem>())
+            {
+                spalte.PropertyChanged += OnColumnSettingChanged;
+            }
+            SpaltenAufbauen();
+        }
+
+        private void OnColumnSettingChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(GridSettingItem.IsVisible) || e.PropertyName == nameof(GridSettingItem.Position))
+            {
+                SpaltenAufbauen();
+            }
+        }
+
+        private void SpaltenAufbauen()
+        {
+            Columns.Clear();
+            foreach (var spalte in (ColumnSettings ?? Enumerable.Empty<GridSettingItem>()).Where(c => c.IsVisible).OrderBy(c => c.Position))
+            {
+                Columns.Add(new DataGridTextColumn
+                {
+                    Header = spalte.DisplayHeader ?? spalte.Header,
+                    Binding = new Binding(spalte.PropertyName) { StringFormat = spalte.StringFormat, Mode = BindingMode.OneWay },
+                    Width = spalte.Width,
+                    CanUserSort = spalte.CanSort,
+                    SortMemberPath = spalte.PropertyName
+                });
+            }
+        }
+
+        private void OnSelectedItemsListChanged(IList alt)
+        {
+            if (alt is INotifyCollectionChanged alteListe)
+            {
+                alteListe.CollectionChanged -= OnSelectedItemsListCollectionChanged;
+            }
+            if (SelectedItemsList is INotifyCollectionChanged neueListe)
+            {
+                neueListe.CollectionChanged += OnSelectedItemsListCollectionChanged;
+            }
+            AuswahlUebernehmen();
+        }
+
+        private void OnSelectedItemsListCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (!_abgleich)
+            {
+                AuswahlUebernehmen();
+            }
+        }
+
+        private void AuswahlUebernehmen()
+        {
+            _abgleich = true;
+            try
+            {
+                SelectedItems.Clear();
+                foreach (var item in SelectedItemsList ?? new object[0])
+                {
+                    if (Items.Contains(item))
+                    {
+                        SelectedItems.Add(item);
+                    }
+                }
+            }
+            finally
+            {
+                _abgleich = false;
+            }
+        }
+
+        private void OnItemToFocusChanged()
+        {
+            if (ItemToFocus != null && Items.Contains(ItemToFocus))
+            {
+                ScrollIntoView(ItemToFocus);
+            }
+        }
     }
 
     /// <summary>Listet die Eigenschaften von SelectedObject mit ihren Werten auf.</summary>
     public class RendazoPropertyGridControl : ContentControl
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(
-            nameof(SelectedObject), typeof(object), typeof(RendazoPropertyGridControl));
+            nameof(SelectedObject), typeof(object), typeof(RendazoPropertyGridControl),
+            new PropertyMetadata(null, (d, e) => ((RendazoPropertyGridControl)d).EigenschaftenAnzeigen()));
 
         public object SelectedObject
         {
             get => GetValue(SelectedObjectProperty);
             set => SetValue(SelectedObjectProperty, value);
+        }
+
+        private void EigenschaftenAnzeigen()
+        {
+            var tabelle = new Grid();
+            tabelle.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            tabelle.ColumnDefinitions.Add(new ColumnDefinition());
+
+            if (SelectedObject != null)
+            {
+                foreach (PropertyDescriptor eigenschaft in TypeDescriptor.GetProperties(SelectedObject))
+                {
+                    var wert = eigenschaft.GetValue(SelectedObject);
+                    tabelle.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    Zelle(tabelle, 0, eigenschaft.DisplayName);
+                    Zelle(tabelle, 1, wert is decimal betrag ? betrag.ToString("#,0.###") : System.Convert.ToString(wert));
+                }
+            }
+
+            Content = new ScrollViewer { Content = tabelle, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        }
+
+        private static void Zelle(Grid tabelle, int spalte, string text)
+        {
+            var zelle = new TextBlock { Text = text, Margin = new Thickness(4, 1, 4, 1) };
+            Grid.SetRow(zelle, tabelle.RowDefinitions.Count - 1);
+            Grid.SetColumn(zelle, spalte);
+            tabelle.Children.Add(zelle);
         }
     }
 
@@ -77,11 +274,46 @@ namespace Rendazo.UI.Controls.Base
         RendazoPropertyGridControl PropertyGrid { get; }
     }
 
-    /// <summary>Dockt das Detail-Panel der Ansicht wie im View-Model eingestellt an.</summary>
+    /// <summary>Dockt das Detail-Panel der Ansicht wie im View-Model eingestellt an: Seite, Sichtbarkeit und
+    /// Anteil an Höhe (oben/unten) oder Breite (links/rechts) der Ansicht.</summary>
     public class DockablePropertyGridManager
     {
+        private IDockablePropertyGridView _view;
+
         public void Init(IDockablePropertyGridView view)
         {
+            _view = view;
+            if (view.ViewModel == null)
+            {
+                return;
+            }
+
+            // Das angedockte Panel steht vor dem Inhalt, der den Rest füllt.
+            if (LogicalTreeHelper.GetParent(view.Details) is ItemsControl gruppe
+                && gruppe.Items.IndexOf(view.Details) > 0)
+            {
+                gruppe.Items.Remove(view.Details);
+                gruppe.Items.Insert(0, view.Details);
+            }
+
+            view.LayoutManager.SizeChanged += (sender, e) => Anordnen();
+            Anordnen();
+        }
+
+        private void Anordnen()
+        {
+            var viewModel = _view.ViewModel;
+            var details = _view.Details;
+            var seite = viewModel.DetailDockSide;
+            var obenOderUnten = seite == DockStates.Top || seite == DockStates.Bottom;
+
+            details.Visibility = viewModel.DetailsVisibility ? Visibility.Visible : Visibility.Collapsed;
+            DockPanel.SetDock(details, seite == DockStates.Top ? Dock.Top
+                : seite == DockStates.Left ? Dock.Left
+                : seite == DockStates.Right ? Dock.Right
+                : Dock.Bottom);
+            details.Height = obenOderUnten ? viewModel.PropertyGridHeight * _view.LayoutManager.ActualHeight : double.NaN;
+            details.Width = obenOderUnten ? double.NaN : viewModel.PropertyGridWidth * _view.LayoutManager.ActualWidth;
         }
     }
 }

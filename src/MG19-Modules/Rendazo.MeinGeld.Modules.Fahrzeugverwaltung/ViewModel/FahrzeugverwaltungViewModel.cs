@@ -958,6 +958,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
         private void ChangedMarker_Execute(object obj)
         {
             KennzeichnungenAnpassenViewModel.ShowDialog(BereichKennzeichnung.AutoBenzin);
+            Kennzeichnungen = Kennzeichnung.GetByBereich(BereichKennzeichnung.AutoBenzin);
         }
 
         private bool MarkDaten_CanExecute(object arg)

@@ -44,11 +44,13 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
         {
             get
             {
-                return _fahrzeug ??
+                if (_fahrzeug == null)
+                {
+                       // erst zuweisen, dann die Kinder anlegen: sie nennen Fahrzeug als ihre Gruppe
                        (_fahrzeug = new ToolbarItem(Module, true, "Verbraucher", null)
                        {
                            DisplayHeader = "Fahrzeug",
-                           Children = new List<CustomizableBaseItem>
+                       }).Children = new List<CustomizableBaseItem>
                            {
                                NeuesFahrzeug,
                                FahrzeugBearbeiten,
@@ -58,8 +60,9 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                                DokumentErfassen,
                                DokumentZuordnen
 
-                           }
-                       });
+                           };
+                }
+                return _fahrzeug;
             }
         }
 
@@ -147,17 +150,20 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
         {
             get
             {
-                return _tankbeleg ??
+                if (_tankbeleg == null)
+                {
+                       // erst zuweisen, dann die Kinder anlegen: sie nennen Tankbeleg als ihre Gruppe
                        (_tankbeleg = new ToolbarItem(Module, true, "Verbraucher", null)
                        {
                            DisplayHeader = "Tankbeleg",
-                           Children = new List<CustomizableBaseItem>
+                       }).Children = new List<CustomizableBaseItem>
                            {
                                NeuerTankbeleg,
                                TankbelegBearbeiten,
                                TankbelegLoeschen
-                           }
-                       });
+                           };
+                }
+                return _tankbeleg;
             }
         }
 
