@@ -95,12 +95,13 @@ namespace Rendazo.MeinGeld.DatabaseAccess
         }
     }
 
-    /// <summary>Die Entitäten eines Typs; Add vergibt die nächste ID des Typs (Eigenschaft [Typname]ID).</summary>
+    /// <summary>Die Entitäten eines Typs; Add vergibt die nächste ID des Typs (Eigenschaft [Typname]ID) wie die Datenbank.</summary>
     public class EntityRepository<T> : IEntityRepository<T> where T : PocoBase
     {
         private readonly List<T> _entities = new List<T>();
         private readonly IUnitOfWork _unitOfWork;
         private readonly System.Reflection.PropertyInfo _idProperty = typeof(T).GetProperty(typeof(T).Name + "ID");
+        private int _letzteId;
 
         public EntityRepository(IUnitOfWork unitOfWork)
         {
@@ -113,9 +114,14 @@ namespace Rendazo.MeinGeld.DatabaseAccess
             {
                 return;
             }
-            if (_idProperty != null && (int)_idProperty.GetValue(entity) == 0)
+            if (_idProperty != null)
             {
-                _idProperty.SetValue(entity, _entities.Select(e => (int)_idProperty.GetValue(e)).DefaultIfEmpty(0).Max() + 1);
+                // wie eine Identitätsspalte: eine vergebene ID wird nicht wieder vergeben
+                if ((int)_idProperty.GetValue(entity) == 0)
+                {
+                    _idProperty.SetValue(entity, ++_letzteId);
+                }
+                _letzteId = Math.Max(_letzteId, (int)_idProperty.GetValue(entity));
             }
             entity.UnitOfWork = _unitOfWork;
             _entities.Add(entity);
