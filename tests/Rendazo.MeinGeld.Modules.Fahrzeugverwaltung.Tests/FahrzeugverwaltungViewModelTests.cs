@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Practices.Prism.Commands;
+using Rendazo.ApplicationModel.Contracts;
 using Rendazo.MeinGeld.DatabaseAccess;
 using Rendazo.MeinGeld.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Interface;
 using Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel;
 using Rendazo.MeinGeld.Services.Base.Enums;
+using Rendazo.MeinGeld.Services.Commands;
 using Rendazo.MeinGeld.Services.Configurations;
 using Rendazo.MeinGeld.Services.FilterService.FilterBar;
 using Rendazo.MeinGeld.Services.Hinweise;
 using Rendazo.MeinGeld.Services.PocoEntities;
+using Rendazo.UI.Controls;
 using Rendazo.Utils.Interfaces;
 using Unity;
 using Xunit;
@@ -203,6 +207,57 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
 
             Assert.False(viewModel.TankbelegBearbeitenCommand.CanExecute(null));
             Assert.True(viewModel.TankbelegLoeschenCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void ZurTankstelleUndZurBuchung_RufenDieNavigationDesHostsMitDemZiel()
+        {
+            var tankstelle = new Adresse { SpeichernUnter = "Aral" };
+            _unitOfWork.GetRepository<Adresse>().Add(tankstelle);
+            _beleg3.TankstelleID = tankstelle.AdresseID;
+            _beleg3.Buchung = new Buchung();
+            var viewModel = NeuesViewModel();
+            var ziele = new List<object>();
+            var navigation = new DelegateCommand<object>(ziele.Add);
+            MainCommands.ActivateAdressverwaltungByAdresseCommand.RegisterCommand(navigation);
+            TransactionCommands.ActivateBuchungsverwaltungByBuchung.RegisterCommand(navigation);
+            try
+            {
+                viewModel.GoToEmpfaengerCommand.Execute(null);
+                viewModel.GoToBuchungCommand.Execute(null);
+
+                Assert.Equal(new object[] { tankstelle, _beleg3.Buchung }, ziele);
+                viewModel.SelectedEntities.Add(_beleg1);
+                Assert.False(viewModel.GoToEmpfaengerCommand.CanExecute(null));
+                Assert.False(viewModel.GoToBuchungCommand.CanExecute(null));
+            }
+            finally
+            {
+                MainCommands.ActivateAdressverwaltungByAdresseCommand.UnregisterCommand(navigation);
+                TransactionCommands.ActivateBuchungsverwaltungByBuchung.UnregisterCommand(navigation);
+            }
+        }
+
+        [Fact]
+        public void Validate_BehaeltSpaltenUndDetailsInDenEinstellungen()
+        {
+            var viewModel = NeuesViewModel();
+            viewModel.Settings.Kennzeichnung.IsVisible = true;
+            viewModel.DetailDockSide = DockStates.Right;
+            try
+            {
+                viewModel.Validate(ValidationReason.Close);
+
+                var gespeichert = new FahrzeugverwaltungSettings();
+                Assert.True(gespeichert.Kennzeichnung.IsVisible);
+                Assert.Equal(DockStates.Right, gespeichert.DetailDockSide);
+            }
+            finally
+            {
+                viewModel.Settings.Kennzeichnung.IsVisible = false;
+                viewModel.DetailDockSide = DockStates.Bottom;
+                viewModel.Validate(ValidationReason.Close);
+            }
         }
 
         private class TestAnsicht : IFahrzeugverwaltungView
