@@ -1,4 +1,4 @@
-// Stand-in for the MeinGeld host's UI.Controls (Rendazo.UI.Controls): the text boxes, buttons and grids the module's views use.
+// Stand-in for the MeinGeld host's UI.Controls (Rendazo.UI.Controls): the data grid, the property grid and the docking helper the main screen uses.
 using System.Collections;
 using System.Collections.Specialized;
 using System.ComponentModel;
