@@ -36,7 +36,7 @@ namespace Rendazo.MeinGeld.Services.Dialogs
         public bool Gewaehlt { get; set; }
     }
 
-    /// <summary>Die kleinen Fenster der Hauptansicht: eine Liste von Kästchen, OK und Abbrechen.</summary>
+    /// <summary>Die kleinen Auswahlfenster der Dialoge: eine Liste (von Kästchen), OK und Abbrechen.</summary>
     internal static class Auswahlfenster
     {
         /// <summary>Kästchen für die Auswahl-Einträge, die unter dem Pfad im DataContext stehen.</summary>
@@ -57,12 +57,19 @@ namespace Rendazo.MeinGeld.Services.Dialogs
             return Zeigen(new WindowExtHost { Title = titel, DataContext = eintraege, Content = Liste(".") });
         }
 
+        /// <summary>Zeigt die Einträge zur Wahl eines einzelnen; gibt den gewählten zurück, oder null bei Abbrechen.</summary>
+        public static object Waehlen(string titel, IEnumerable eintraege, object vorauswahl)
+        {
+            var liste = new ListBox { ItemsSource = eintraege, SelectedItem = vorauswahl, Height = 300, MinWidth = 250 };
+            var fenster = new WindowExtHost { Title = titel, Content = liste };
+            liste.MouseDoubleClick += (sender, e) => fenster.DialogResult = liste.SelectedItem != null;
+            return Zeigen(fenster) ? liste.SelectedItem : null;
+        }
+
+        /// <summary>Zeigt das Fenster modal über dem aktiven Fenster; true, wenn mit OK bestätigt.</summary>
         public static bool Zeigen(Window fenster)
         {
-            if (Application.Current?.MainWindow != null && Application.Current.MainWindow.IsVisible)
-            {
-                fenster.Owner = Application.Current.MainWindow;
-            }
+            fenster.Owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
             return fenster.ShowDialog() == true;
         }
     }
@@ -114,8 +121,8 @@ namespace Rendazo.MeinGeld.Services.Dialogs.ToolbarConfigurationDialog
             var eintraege = new List<Auswahl>();
             foreach (var item in toolbarConfig)
             {
-                eintraege.Add(new Auswahl(item, item.DisplayHeader ?? item.Name, item.IsVisible));
-                eintraege.AddRange(item.Children.Select(kind => new Auswahl(kind, "      " + (kind.DisplayHeader ?? kind.Name), kind.IsVisible)));
+                eintraege.Add(new Auswahl(item, item.Header, item.IsVisible));
+                eintraege.AddRange(item.Children.Select(kind => new Auswahl(kind, "      " + kind.Header, kind.IsVisible)));
             }
 
             if (!Auswahlfenster.Auswaehlen("Toolbar konfigurieren", eintraege))

@@ -181,6 +181,9 @@ namespace Rendazo.MeinGeld.Services.BaseClasses
 
         public string DisplayHeader { get; set; }
 
+        /// <summary>Die angezeigte Überschrift: DisplayHeader, sonst der Name.</summary>
+        public string Header => DisplayHeader ?? Name;
+
         public List<CustomizableBaseItem> Children { get; set; } = new List<CustomizableBaseItem>();
     }
 }
@@ -201,7 +204,5 @@ namespace Rendazo.MeinGeld.Services
         public ToolbarItem Parent { get; }
 
         public bool IsCommand { get; }
-
-        public string Header => DisplayHeader ?? Name;
     }
 }

@@ -1,46 +1,11 @@
 // Stand-in for the MeinGeld host's pickers of the fuel receipt dialog (accounts, categories, addresses) and its enum helper.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
 using Rendazo.MeinGeld.DatabaseAccess.UnitOfWorkInterfaces;
 using Rendazo.MeinGeld.Services.Base.Enums;
+using Rendazo.MeinGeld.Services.Dialogs;
 using Rendazo.MeinGeld.Services.PocoEntities;
-
-namespace Rendazo.MeinGeld.Services.Dialogs
-{
-    /// <summary>Ein kleines Fenster mit einer Liste zur Auswahl eines Eintrags.</summary>
-    internal static class AuswahlFenster
-    {
-        /// <summary>Zeigt die Einträge; gibt den gewählten zurück, oder null bei Abbrechen.</summary>
-        public static object Zeigen(string titel, IEnumerable eintraege, object vorauswahl)
-        {
-            var liste = new ListBox { ItemsSource = eintraege, SelectedItem = vorauswahl, Height = 300, MinWidth = 250 };
-            var ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(4) };
-            var abbrechen = new Button { Content = "Abbrechen", IsCancel = true, MinWidth = 80, Margin = new Thickness(4) };
-            var knoepfe = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            knoepfe.Children.Add(ok);
-            knoepfe.Children.Add(abbrechen);
-            var inhalt = new StackPanel { Margin = new Thickness(8) };
-            inhalt.Children.Add(liste);
-            inhalt.Children.Add(knoepfe);
-            var fenster = new Window
-            {
-                Title = titel,
-                Content = inhalt,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                ResizeMode = ResizeMode.NoResize,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive)
-            };
-            ok.Click += (s, e) => fenster.DialogResult = liste.SelectedItem != null;
-            liste.MouseDoubleClick += (s, e) => fenster.DialogResult = liste.SelectedItem != null;
-            return fenster.ShowDialog() == true ? liste.SelectedItem : null;
-        }
-    }
-}
 
 namespace Rendazo.MeinGeld.Services.Dialogs.KontoAuswahlDialog
 {
@@ -58,7 +23,7 @@ namespace Rendazo.MeinGeld.Services.Dialogs.KontoAuswahlDialog
 
         public static bool ShowDialogByViewModel(KontoAuswahlDialogViewModel viewModel)
         {
-            var konto = Dialogs.AuswahlFenster.Zeigen("Konto auswählen", viewModel.Konten, viewModel.SelectedKonto) as Konto;
+            var konto = Auswahlfenster.Waehlen("Konto auswählen", viewModel.Konten, viewModel.SelectedKonto) as Konto;
             if (konto == null)
             {
                 return false;
@@ -104,7 +69,7 @@ namespace Rendazo.MeinGeld.Services.Dialogs.KategorieAuswahlFilterDialog
             var kategorien = DataProviderContainer.DefaultUnitOfWork.GetRepository<Kategorie>()
                 .Where(k => k.BaumID == (int)settings.BaumId).OrderBy(k => k.Name).ToList();
             var vorauswahl = kategorien.FirstOrDefault(k => settings.Ids?.Contains(k.KategorieID) == true);
-            var kategorie = Dialogs.AuswahlFenster.Zeigen("Kategorie auswählen", kategorien, vorauswahl) as Kategorie;
+            var kategorie = Auswahlfenster.Waehlen("Kategorie auswählen", kategorien, vorauswahl) as Kategorie;
             if (kategorie == null)
             {
                 return false;
@@ -127,7 +92,7 @@ namespace Rendazo.MeinGeld.Services.Dialogs.AdressenUebersichtDialog
         public static Adresse ShowDialog(bool multiSelect, IUnitOfWork unitOfWork)
         {
             var adressen = unitOfWork.GetRepository<Adresse>().OrderBy(a => a.SpeichernUnter).ToList();
-            return Dialogs.AuswahlFenster.Zeigen("Adresse auswählen", adressen, null) as Adresse;
+            return Auswahlfenster.Waehlen("Adresse auswählen", adressen, null) as Adresse;
         }
     }
 }
