@@ -1,10 +1,12 @@
 // Stand-in for the MeinGeld host's UI.Controls (Rendazo.UI.Controls): the data grid, the property grid and the docking helper the main screen uses.
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Rendazo.UI.Controls.Classes;
@@ -12,7 +14,8 @@ using Rendazo.UI.Controls.Classes;
 namespace Rendazo.UI.Controls
 {
     /// <summary>Datentabelle: Spalten aus ColumnSettings, Auswahl mit SelectedItemsList abgeglichen;
-    /// VisibleItems sind die Zeilen in der angezeigten (sortierten) Reihenfolge.</summary>
+    /// VisibleItems sind die Zeilen in der angezeigten (sortierten) Reihenfolge. Verschiebt der Benutzer eine Spalte
+    /// oder ändert ihre Breite, gehen Position und Breite zurück in ihre Einstellung.</summary>
     public class RendazoDataGridExt : DataGrid
     {
         public static readonly DependencyProperty ColumnSettingsProperty = DependencyProperty.Register(
@@ -27,11 +30,18 @@ namespace Rendazo.UI.Controls
             nameof(ItemToFocus), typeof(object), typeof(RendazoDataGridExt),
             new PropertyMetadata(null, (d, e) => ((RendazoDataGridExt)d).OnItemToFocusChanged()));
 
+        private readonly Dictionary<DataGridColumn, GridSettingItem> _spalten = new Dictionary<DataGridColumn, GridSettingItem>();
+
         private bool _abgleich;
+
+        private bool _zurueckschreiben;
 
         public RendazoDataGridExt()
         {
             AutoGenerateColumns = false;
+            ColumnReordered += (sender, e) => SpaltenZurueckschreiben();
+            // Das Ziehen am Rand eines Spaltenkopfs endet mit DragCompleted seines Greifers.
+            AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler((sender, e) => SpaltenZurueckschreiben()));
         }
 
         public IEnumerable VisibleItems => Items;
@@ -108,7 +118,7 @@ namespace Rendazo.UI.Controls
 
         private void OnColumnSettingChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(GridSettingItem.IsVisible) || e.PropertyName == nameof(GridSettingItem.Position))
+            if (!_zurueckschreiben && (e.PropertyName == nameof(GridSettingItem.IsVisible) || e.PropertyName == nameof(GridSettingItem.Position)))
             {
                 SpaltenAufbauen();
             }
@@ -117,16 +127,39 @@ namespace Rendazo.UI.Controls
         private void SpaltenAufbauen()
         {
             Columns.Clear();
+            _spalten.Clear();
             foreach (var spalte in (ColumnSettings ?? Enumerable.Empty<GridSettingItem>()).Where(c => c.IsVisible).OrderBy(c => c.Position))
             {
-                Columns.Add(new DataGridTextColumn
+                var column = new DataGridTextColumn
                 {
                     Header = spalte.DisplayHeader ?? spalte.Header,
                     Binding = new Binding(spalte.PropertyName) { StringFormat = spalte.StringFormat, Mode = BindingMode.OneWay },
                     Width = spalte.Width,
                     CanUserSort = spalte.CanSort,
                     SortMemberPath = spalte.PropertyName
-                });
+                };
+                _spalten[column] = spalte;
+                Columns.Add(column);
+            }
+        }
+
+        /// <summary>Die angezeigten Spalten nehmen ihre bisherigen Positionen in der neuen Reihenfolge ein
+        /// (die der ausgeblendeten bleiben frei) und behalten ihre jetzige Breite.</summary>
+        private void SpaltenZurueckschreiben()
+        {
+            var positionen = _spalten.Values.Select(s => s.Position).OrderBy(p => p).ToList();
+            _zurueckschreiben = true;
+            try
+            {
+                foreach (var column in Columns)
+                {
+                    _spalten[column].Position = positionen[column.DisplayIndex];
+                    _spalten[column].Width = column.ActualWidth;
+                }
+            }
+            finally
+            {
+                _zurueckschreiben = false;
             }
         }
 
@@ -275,10 +308,13 @@ namespace Rendazo.UI.Controls.Base
     }
 
     /// <summary>Dockt das Detail-Panel der Ansicht wie im View-Model eingestellt an: Seite, Sichtbarkeit und
-    /// Anteil an Höhe (oben/unten) oder Breite (links/rechts) der Ansicht.</summary>
+    /// Anteil an Höhe (oben/unten) oder Breite (links/rechts) der Ansicht. Seite und Anteil wählt der Benutzer
+    /// in der Überschrift des Panels.</summary>
     public class DockablePropertyGridManager
     {
         private IDockablePropertyGridView _view;
+
+        private Slider _groesse;
 
         public void Init(IDockablePropertyGridView view)
         {
@@ -296,7 +332,33 @@ namespace Rendazo.UI.Controls.Base
                 gruppe.Items.Insert(0, view.Details);
             }
 
+            // Wie die Andockleiste des Hosts: Seite und Größe des Detail-Panels wählen; beides geht ins View-Model.
+            var seite = new ComboBox { ItemsSource = System.Enum.GetValues(typeof(DockStates)), SelectedItem = view.ViewModel.DetailDockSide };
+            seite.SelectionChanged += (sender, e) =>
+            {
+                _view.ViewModel.DetailDockSide = (DockStates)seite.SelectedItem;
+                Anordnen();
+            };
+            _groesse = new Slider { Minimum = 0.1, Maximum = 0.9, Width = 120, VerticalAlignment = VerticalAlignment.Center };
+            _groesse.ValueChanged += (sender, e) => GroesseUebernehmen();
+            view.Details.Header = new StackPanel { Orientation = Orientation.Horizontal, Children = { new Label { Content = "Details:" }, seite, _groesse } };
+
             view.LayoutManager.SizeChanged += (sender, e) => Anordnen();
+            Anordnen();
+        }
+
+        /// <summary>Der Anteil des Schiebereglers wird die Höhe (oben/unten) oder Breite (links/rechts) des Panels.</summary>
+        private void GroesseUebernehmen()
+        {
+            var viewModel = _view.ViewModel;
+            if (viewModel.DetailDockSide == DockStates.Top || viewModel.DetailDockSide == DockStates.Bottom)
+            {
+                viewModel.PropertyGridHeight = _groesse.Value;
+            }
+            else
+            {
+                viewModel.PropertyGridWidth = _groesse.Value;
+            }
             Anordnen();
         }
 
@@ -314,6 +376,7 @@ namespace Rendazo.UI.Controls.Base
                 : Dock.Bottom);
             details.Height = obenOderUnten ? viewModel.PropertyGridHeight * _view.LayoutManager.ActualHeight : double.NaN;
             details.Width = obenOderUnten ? double.NaN : viewModel.PropertyGridWidth * _view.LayoutManager.ActualWidth;
+            _groesse.Value = obenOderUnten ? viewModel.PropertyGridHeight : viewModel.PropertyGridWidth;
         }
     }
 }

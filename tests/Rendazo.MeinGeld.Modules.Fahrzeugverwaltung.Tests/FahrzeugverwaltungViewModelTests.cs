@@ -197,6 +197,20 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
         }
 
         [Fact]
+        public void FahrzeugToggle_OhneFahrzeugGeoeffnet_WirdMitDemGewaehltenFahrzeugAusfuehrbar()
+        {
+            var unitOfWork = Testumgebung.NeueDatei();
+            var viewModel = NeuesViewModel();
+            var gemeldet = false;
+            viewModel.FahrzeugActivityToggleCommand.CanExecuteChanged += (sender, e) => gemeldet = true;
+
+            viewModel.FilterBarViewModel.SelectedFahrzeug = new FahrzeugWithKraftstoff(Testumgebung.Fahrzeug(unitOfWork, "Fiesta"));
+
+            Assert.True(gemeldet);
+            Assert.True(viewModel.FahrzeugActivityToggleCommand.CanExecute(null));
+        }
+
+        [Fact]
         public void Befehle_EinBelegErlaubtBearbeiten_MehrereNurLoeschen()
         {
             var viewModel = NeuesViewModel();

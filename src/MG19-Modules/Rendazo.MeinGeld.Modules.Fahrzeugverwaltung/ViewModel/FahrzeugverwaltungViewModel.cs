@@ -1028,6 +1028,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
             FahrzeugNeuCommand.RaiseCanExecuteChanged();
             FahrzeugBearbeitenCommand.RaiseCanExecuteChanged();
             FahrzeugLoeschenCommand.RaiseCanExecuteChanged();
+            FahrzeugActivityToggleCommand.RaiseCanExecuteChanged();
             DokumentErfassenCommand.RaiseCanExecuteChanged();
             DokumentZuordnenCommand.RaiseCanExecuteChanged();
             TankbelegNeuCommand.RaiseCanExecuteChanged();
