@@ -10,6 +10,7 @@ using Rendazo.ApplicationModel.ModelVisualization;
 using Rendazo.ApplicationModel.ViewToRegionBinding;
 using Rendazo.MeinGeld.DatabaseAccess;
 using Rendazo.MeinGeld.DatabaseAccess.UnitOfWorkInterfaces;
+using Rendazo.MeinGeld.Services.Dialogs.KategorieAuswahlFilterDialog;
 using Rendazo.MeinGeld.Services.FileAccess;
 using Rendazo.MeinGeld.Services.Interfaces;
 using Rendazo.MeinGeld.Services.PocoEntities;
@@ -18,15 +19,25 @@ using Unity;
 
 namespace Fahrzeugverwaltung.Example
 {
-    /// <summary>Aktiviert jede hinzugefügte Modul-Anwendung und prüft sie beim Beenden.</summary>
+    /// <summary>Nimmt jede hinzugefügte Modul-Anwendung in die Navigation auf, aktiviert sie bei ihrer Wahl und prüft sie beim Beenden.</summary>
     public class ApplicationModel : IApplicationModel
     {
         private readonly List<ActiveAwareModuleApplicationController> _moduleApplications = new List<ActiveAwareModuleApplicationController>();
+        private readonly MenuItem _navigation;
+
+        public ApplicationModel(MenuItem navigation)
+        {
+            _navigation = navigation;
+        }
 
         public void AddMainModuleApplication(ActiveAwareModuleApplicationController moduleApplication)
         {
             _moduleApplications.Add(moduleApplication);
-            moduleApplication.IsActive = true;
+
+            // wie die Navigation des Hosts: aktiviert wird die Modul-Anwendung erst, wenn der Anwender sie wählt
+            var menuItem = new MenuItem { Header = moduleApplication.Name };
+            menuItem.Click += (sender, e) => moduleApplication.IsActive = true;
+            _navigation.Items.Add(menuItem);
         }
 
         public void Close()
@@ -86,7 +97,15 @@ namespace Fahrzeugverwaltung.Example
 
         public void Open()
         {
-            DataProviderContainer.DefaultUnitOfWork = new UnitOfWork();
+            var unitOfWork = new UnitOfWork();
+            DataProviderContainer.DefaultUnitOfWork = unitOfWork;
+
+            // Was die übrigen Programmteile des Hosts angelegt hätten: ein aktives Konto und im Kategorienbaum,
+            // den der Tankbeleg-Dialog liest, eine Kategorie für den Kraftstoff; so kann der Dialog buchen.
+            unitOfWork.GetRepository<Konto>().Add(new Konto { Bezeichnung = "Girokonto", KontoAktiv = true });
+            unitOfWork.GetRepository<Baum>().Add(new Baum { BaumID = (int)CategoryTrees.Kategorien, Name = "Kategorien" });
+            unitOfWork.GetRepository<Kategorie>().Add(new Kategorie { Name = "Kraftstoff", BaumID = (int)CategoryTrees.Kategorien });
+
             DataProviderContainer.Register<IWaehrungsCache>(new WaehrungsCache(new Waehrung { Name = "Euro", Kuerzel = "EUR", Symbol = "€" }));
             DataProviderContainer.Register<ISubscriberListContainer>(new SubscriberListContainer());
             FileEvent?.Invoke(this, new FileEventArgs(FileEventReason.FileInitializationFinished));

@@ -25,6 +25,8 @@ namespace Fahrzeugverwaltung.Example
             _container = container;
 
             MainCommands.RegisterAnsichtMenuCommand.RegisterCommand(new DelegateCommand<object>(AnsichtMenuFuellen));
+            MainCommands.ActivateAdressverwaltungByAdresseCommand.RegisterCommand(new DelegateCommand<object>(AdresseAnzeigen));
+            TransactionCommands.ActivateBuchungsverwaltungByBuchung.RegisterCommand(new DelegateCommand<object>(BuchungAnzeigen));
 
             Eintrag("Neuer Tankbeleg", () => MainCommands.CreateNewTankbelegCommand.Execute(null));
             Eintrag("Aktuelles Fahrzeug öffnen", () => MitFahrzeug(f => MainCommands.ActivateFahrzeugeByFahrzeug.Execute(f)));
@@ -47,6 +49,20 @@ namespace Fahrzeugverwaltung.Example
             {
                 AnsichtMenu.Items.Add(new MenuItem { Header = item.Header, Command = item.Command });
             }
+        }
+
+        /// <summary>Statt der Adressverwaltung des Hosts: zeigt die Adresse, zu der sie springen würde.</summary>
+        private static void AdresseAnzeigen(object parameter)
+        {
+            MessageBox.Show("Adresse: " + ((Adresse)parameter).SpeichernUnter, "Adressverwaltung");
+        }
+
+        /// <summary>Statt der Buchungsverwaltung des Hosts: zeigt die Buchung, zu der sie springen würde.</summary>
+        private static void BuchungAnzeigen(object parameter)
+        {
+            var buchung = (Buchung)parameter;
+            MessageBox.Show(string.Format("Datum: {0:d}\nBetrag: {1:N2}\nKonto: {2}\nKategorie: {3}",
+                buchung.Buchungsdatum, buchung.Betrag, buchung.Konto, buchung.Kategorie1), "Buchungsverwaltung");
         }
 
         private void Eintrag(string header, Action aktion)

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Windows;
+using System.Windows.Markup;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Rendazo.ApplicationModel;
 using Rendazo.ApplicationModel.ModelVisualization;
@@ -18,12 +20,16 @@ namespace Fahrzeugverwaltung.Example
         [STAThread]
         public static void Main()
         {
+            // Wie der Host: WPF formatiert und liest Zahlen und Daten in der Sprache des Systems, nicht in en-US.
+            FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
+                new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
+
             var application = new Application();
             var container = new UnityContainer();
             var mainWindow = new MainWindow(container);
             application.MainWindow = mainWindow;
 
-            var applicationModel = new ApplicationModel();
+            var applicationModel = new ApplicationModel(mainWindow.NavigationMenu);
             var registry = new ModelVisualizationRegistry();
             var fileAccess = new FileAccess();
             container.RegisterInstance<IApplicationModel>(applicationModel);
@@ -34,7 +40,7 @@ namespace Fahrzeugverwaltung.Example
             container.RegisterInstance<IPopupService>("GridColumnChooserDialog", new PopupService<GridColumnChooserDialogView>());
 
             // Wie der Modul-Lader des Hosts: das Modul erzeugen (es meldet sich für die Dateiereignisse an),
-            // die Datei öffnen und das Modul initialisieren, das seine Modul-Anwendung hinzufügt.
+            // die Datei öffnen und das Modul initialisieren, das seine Modul-Anwendung hinzufügt (sie steht dann im Menü "Navigation").
             var module = container.Resolve<FahrzeugverwaltungModule>();
             fileAccess.Open();
             module.Initialize();
