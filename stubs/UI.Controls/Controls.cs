@@ -40,8 +40,8 @@ namespace Rendazo.UI.Controls
         {
             AutoGenerateColumns = false;
             ColumnReordered += (sender, e) => SpaltenZurueckschreiben();
-            // Das Ziehen am Rand eines Spaltenkopfs endet mit DragCompleted seines Greifers.
-            AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler((sender, e) => SpaltenZurueckschreiben()));
+            // Das Ziehen am Rand eines Spaltenkopfs endet mit DragCompleted seines Greifers (den der Spaltenkopf schon behandelt).
+            AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler((sender, e) => SpaltenZurueckschreiben()), true);
         }
 
         public IEnumerable VisibleItems => Items;
