@@ -81,8 +81,12 @@ namespace Rendazo.UI.Controls
             }
             _liste = liste;
 
+            if (_fremderEintrag == null)
+            {
+                return liste;
+            }
             var eintraege = liste?.Cast<object>().ToList() ?? new List<object>();
-            if (_fremderEintrag == null || eintraege.Contains(_fremderEintrag))
+            if (eintraege.Contains(_fremderEintrag))
             {
                 return liste;
             }
@@ -132,10 +136,8 @@ namespace Rendazo.UI.Controls
                 }
                 eintrag = Activator.CreateInstance(typ);
                 name.SetValue(eintrag, Text);
-
-                _fremderEintrag = eintrag;
-                CoerceValue(ItemsSourceProperty);
             }
+            // die Coercion von SelectedItem (FremdenEintragAufnehmen) nimmt einen neuen Eintrag in die Liste auf
             SetCurrentValue(SelectedItemProperty, eintrag);
         }
 
