@@ -96,7 +96,7 @@ namespace Rendazo.MeinGeld.Services.Hinweise
         public static readonly Hinweis HPreisProLiterAngeben = new Hinweis("Bitte geben Sie den Preis pro Liter an.");
         public static readonly Hinweis HKFZDatumInDerZukunft = new Hinweis("Das Datum liegt in der Zukunft. Möchten Sie den Beleg trotzdem speichern?", HinweisButtons.JaNein);
         public static readonly Hinweis HZuerstKontoWaehlen = new Hinweis("Bitte wählen Sie zuerst ein Konto für die Buchung.");
-        public static readonly Hinweis HKraftstoffArtAnpassen = new Hinweis("Einige Tankbelege des Fahrzeugs haben keine Kraftstoffart. Soll die Kraftstoffart aller Tankbelege des Fahrzeugs auf {0} gesetzt werden?", HinweisButtons.JaNein);
+        public static readonly Hinweis HKraftstoffArtAnpassen = new Hinweis("Einige Tankbelege des Fahrzeugs haben keine Kraftstoffart. Soll die Kraftstoffart dieser Tankbelege auf {0} gesetzt werden?", HinweisButtons.JaNein);
         public static readonly Hinweis HGesamtkilometerstandZuGross = new Hinweis("Der Gesamtkilometerstand ist größer als der des folgenden Belegs. Sollen die folgenden Belege angepasst werden?", HinweisButtons.JaNein);
         public static readonly Hinweis HKilometerstandUnschluessigHochrechnen = new Hinweis("Der Kilometerstand passt nicht zum folgenden Beleg. Was soll angepasst werden?", HinweisButtons.ZweiOptionen, "Tageskilometer anpassen", "Gesamtkilometer anpassen");
         public static readonly Hinweis HTripUnpassendZuGesamtkilometer = new Hinweis("Der Trip {TripAlt} passt nicht zum Gesamtkilometerstand {GesamtkilometerAlt}.", HinweisButtons.ZweiOptionen, "Trip auf {TripNeu} setzen", "Gesamtkilometer auf {GesamtkilometerNeu} setzen");

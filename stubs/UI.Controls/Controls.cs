@@ -344,6 +344,7 @@ namespace Rendazo.UI.Controls.Base
             view.Details.Header = new StackPanel { Orientation = Orientation.Horizontal, Children = { new Label { Content = "Details:" }, seite, _groesse } };
 
             view.LayoutManager.SizeChanged += (sender, e) => Anordnen();
+            view.ViewModel.PropertyGridVisibleChanged += (sender, e) => Anordnen();
             Anordnen();
         }
 

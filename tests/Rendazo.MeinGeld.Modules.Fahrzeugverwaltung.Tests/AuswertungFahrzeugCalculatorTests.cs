@@ -64,6 +64,24 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
         }
 
         [Fact]
+        public void GetTaeglicheFahrleistung_LetzterBelegDesTagesOhneKilometerstand_ZaehltDenStandDesErsten()
+        {
+            var polo = Testumgebung.Fahrzeug(_unitOfWork, "Polo");
+            Testumgebung.Beleg(_unitOfWork, polo, Tag(3, 1).AddHours(8), 1000, 0, 30, 1.50m, true);
+            Testumgebung.Beleg(_unitOfWork, polo, Tag(3, 1).AddHours(20), 0, 0, 5, 1.50m, true).KilometerGesamt = null;
+            Testumgebung.Beleg(_unitOfWork, polo, Tag(3, 3).AddHours(20), 1144, 144, 30, 1.50m, true);
+
+            var taeglich = _calculator.GetTaeglicheFahrleistung(polo.VDAutoTypID, Tag(3, 1), Tag(3, 31));
+
+            // am 01.03. keine Kilometer, danach 144 km in zwei Tagen
+            Assert.Equal(new[]
+            {
+                (Tag(3, 1).AddHours(8), 0m), (Tag(3, 1).AddHours(20), 0m),
+                (Tag(3, 1).AddHours(20), 72m), (Tag(3, 3).AddHours(20), 72m)
+            }, Werte(taeglich));
+        }
+
+        [Fact]
         public void GetMonatlicheKosten_SummeJeMonat_MonatOhneBelegMitNull()
         {
             Testumgebung.Beleg(_unitOfWork, _golf, Tag(5, 5), 11500, 420, 20, 1.80m, true);
@@ -115,9 +133,9 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
             Assert.Equal(new[]
             {
                 // 01.02.–31.03. (Beleg 1 davor): 9,5 Tage × 36 + 18,5 Tage × 18 + 1,5 Tage × 18 = 702 km; 01.02.–02.03. = 29 Tage: 702 / 29 × 365
-                ("Laufleistung p.a. seit 01.02.2026 (laut Vertrag max. 12000) (extrapoliert)", "km", 8835.517m, true),
+                ("Laufleistung p.a. seit 01.02.2026 (laut Vertrag max. 12000) (extrapoliert)", "km", 8835.517m, false),
                 // ab Vertragsbeginn 01.01.: 378 + 342 + 333 + 27 = 1080 km + 10000 − 9000 = 2080 km in 60 Tagen: 2080 / 60 × 365
-                ("Laufleistung p.a. seit Vertragsbeginn am 01.01.2026 (laut Vertrag max. 12000) (extrapoliert)", "km", 12653.333m, false),
+                ("Laufleistung p.a. seit Vertragsbeginn am 01.01.2026 (laut Vertrag max. 12000) (extrapoliert)", "km", 12653.333m, true),
                 // vom Beleg davor (21.01.) bis 02.03. = 40 Tage: 11080 − 10000 = 1080 km und 72 + 51 = 123 €, je 30 Tage
                 ("Durchschnittliche Kilometer pro Monat", "km", 810m, false),
                 ("Durchschnittliche Kosten pro Monat", "EUR", 92.25m, false),

@@ -73,6 +73,10 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
             Assert.Equal(900m, viewModel.DetailsCollectedData.Gesamtstrecke);
             Assert.Equal(_polo.VDAutoTypID, viewModel.Settings.SelectedFahrzeugId);
             Assert.Same(_polo, NeuesViewModel().SelectedFahrzeug);
+
+            // das gemerkte Fahrzeug gibt es nicht mehr: das erste
+            viewModel.Settings.SelectedFahrzeugId = _polo.VDAutoTypID + 1;
+            Assert.Same(_golf, NeuesViewModel().SelectedFahrzeug);
         }
 
         [Fact]

@@ -50,7 +50,6 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Dialog
         public TankbelegDialogViewModel(bool isNew, bool forMobse)
             : this(isNew, forMobse, null)
         {
-            PropertyChanged += OnTankbelegDialogViewModel_PropertyChanged;
         }
 
         private readonly DispatcherManager _dispatcher = new DispatcherManager();
@@ -464,7 +463,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Dialog
             {
                 if (Kraftstoff != null && HinweisProvider.Show(HinweisKonstanten.HKraftstoffArtAnpassen, EnumHelper.ConvertEnumToString(Kraftstoff)) == HinweisErgebnisJa)
                 {
-                    foreach (var tankbeleg in SelectedFahrzeug.VDAutoBenzins)
+                    foreach (var tankbeleg in SelectedFahrzeug.VDAutoBenzins.Where(t => t.KraftstoffArt == null))
                     {
                         tankbeleg.KraftstoffArtEnum = Kraftstoff;
                     }

@@ -505,7 +505,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
         private Buchung GetNewBuchung()
         {
             if (DataProviderContainer.DefaultUnitOfWork != null)
-                DataProviderContainer.DefaultUnitOfWork.CreateObject<Buchung>();
+                return DataProviderContainer.DefaultUnitOfWork.CreateObject<Buchung>();
 
             return new Buchung();
         }

@@ -104,7 +104,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
             if (Settings.SelectedFahrzeugId != 0)
             {
                 selectedFahrzeug =
-                    Model.FahrzeugRepository.FirstOrDefault(f => f.VDAutoTypID == Settings.SelectedFahrzeugId);
+                    Model.FahrzeugRepository.FirstOrDefault(f => f.VDAutoTypID == Settings.SelectedFahrzeugId) ?? selectedFahrzeug;
             }
 
             FilterBarViewModel.SetFilter(FilterTypes.Fahrzeug, selectedFahrzeug, false);
@@ -202,7 +202,8 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
 
         internal void SwitchDetailsVisibility_Execute(object obj)
         {
-            IsInEditMode = !IsInEditMode;
+            DetailsVisibility = !DetailsVisibility;
+            PropertyGridVisibleChanged?.Invoke(this, new PropertyGridVisibleEventArgs { IsVisible = DetailsVisibility });
         }
 
 
@@ -559,11 +560,10 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
                     OnPropertyChanged();
 
                     SetTankbelege();
+                    SetSelected(null);
 
                     if (_selectedFahrzeug != null)
                     {
-                        SetSelected(null);
-
                         if (DocumentTableViewModel != null && _selectedFahrzeug != null)
                         {
                             DocumentTableViewModel.SetPocos(_selectedFahrzeug);

@@ -123,10 +123,10 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
                 var dayCount = 0;
                 var kmPAYear = GetLaufleistungKm(start, end, fahrzeugId, out firstBelegDate, out dayCount, false);
 
-                var isred = true;
+                var isred = false;
                 if (kmPAYear > laufleistung)
                 {
-                    isred = false;
+                    isred = true;
                 }
 
                 var extraphString = dayCount < 330 ? " (extrapoliert)" : "";
@@ -136,10 +136,10 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
                 kmPAYear = GetLaufleistungKm(versicherungsbeginn, end, fahrzeugId, out firstBelegDate, out dayCount, true);
 
-                isred = true;
+                isred = false;
                 if (kmPAYear > laufleistung)
                 {
-                    isred = false;
+                    isred = true;
                 }
 
                 var versicherungsdatum = versicherungsbeginn.ToString("dd.MM.yyyy", CultureInfo.CurrentCulture);

@@ -174,7 +174,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                 var settings = new FahrzeugverwaltungSettings();
                 if (settings.SelectedFahrzeugId != 0)
                 {
-                    vdAutoTyp = repository.FirstOrDefault(autotyp => autotyp.VDAutoTypID == settings.SelectedFahrzeugId);
+                    vdAutoTyp = repository.FirstOrDefault(autotyp => autotyp.VDAutoTypID == settings.SelectedFahrzeugId) ?? vdAutoTyp;
                 }
 
                 tankbelegService.CreateNewTankbeleg(vdAutoTyp);

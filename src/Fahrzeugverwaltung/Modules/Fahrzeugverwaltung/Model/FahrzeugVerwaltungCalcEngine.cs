@@ -263,7 +263,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 			if (repos != null)
 			{
 				var allData = repos.Where(p => p.FahrzeugID == fahrzeugId);
-				var parts = GetParts(allData);
+				var parts = GetParts(allData, true);
 				foreach (var liste in parts)
 				{
 					CalcLiterpro100(liste);

@@ -153,7 +153,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                 if (_tankbeleg == null)
                 {
                        // erst zuweisen, dann die Kinder anlegen: sie nennen Tankbeleg als ihre Gruppe
-                       (_tankbeleg = new ToolbarItem(Module, true, "Verbraucher", null)
+                       (_tankbeleg = new ToolbarItem(Module, true, "Tankbeleg", null)
                        {
                            DisplayHeader = "Tankbeleg",
                        }).Children = new List<CustomizableBaseItem>

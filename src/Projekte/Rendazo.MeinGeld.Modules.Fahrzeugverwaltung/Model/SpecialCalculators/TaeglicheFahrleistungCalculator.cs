@@ -125,7 +125,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
                   tripList.Add(new Trip()
                   {
                      Datum = last.Kaufdatum ?? default(DateTime),
-                     Km = last.KilometerGesamt ?? (default(decimal) - first.KilometerGesamt).GetValueOrDefault()
+                     Km = last.KilometerGesamt ?? first.KilometerGesamt.GetValueOrDefault()
                   });
                }
             }
