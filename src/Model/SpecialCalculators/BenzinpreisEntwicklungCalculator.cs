@@ -5,7 +5,6 @@ using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
 using Rendazo.MeinGeld.Services.PocoEntities;
 using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
-// ReSharper disable once CheckNamespace
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
     public class BenzinpreisEntwicklungCalculator

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
-// ReSharper disable once CheckNamespace
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
     class Trip

@@ -3,7 +3,6 @@ using System.Linq;
 using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
 using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
-// ReSharper disable once CheckNamespace
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
     public class Verbrauchpro100Calculator
