@@ -82,7 +82,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                     DefaultLogging.Log(RendazoLoggingCategory.Info,
                         "FahrzeugverwaltungModuleApplication Open entered");
                     var tankbelegService = new FahrzeugverwaltungModel();
-                    tankbelegService.Inti(_container);
+                    tankbelegService.Init(_container);
                     DataProviderContainer.Unregister<ITankbelegErfassung>();
                     DataProviderContainer.Register<ITankbelegErfassung>(tankbelegService);
                     DefaultLogging.Log(RendazoLoggingCategory.Info, "FahrzeugverwaltungModuleApplication Open leave");

@@ -16,7 +16,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
         private ToolbarItem _dokumentErfassen;
         private ToolbarItem _dokumentZuordnen;
         private ToolbarItem _verbraucherSeparator;
-        private ToolbarItem _dokumentSeperator;
+        private ToolbarItem _dokumentSeparator;
         private ToolbarItem _tankbeleg;
         private ToolbarItem _neuerTankbeleg;
         private ToolbarItem _tankbelegBearbeiten;
@@ -56,7 +56,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
                                FahrzeugBearbeiten,
                                FahrzeugLoeschen,
                                FahrzeugToggle,
-                               DokumentSeperator,
+                               DokumentSeparator,
                                DokumentErfassen,
                                DokumentZuordnen
 
@@ -134,12 +134,12 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
             }
         }
 
-        public ToolbarItem DokumentSeperator
+        public ToolbarItem DokumentSeparator
         {
             get
             {
-                return _dokumentSeperator ??
-                       (_dokumentSeperator = new ToolbarItem(Module, true, "DokumentSeperator", null)
+                return _dokumentSeparator ??
+                       (_dokumentSeparator = new ToolbarItem(Module, true, "DokumentSeperator", null)
                        {
                            DisplayHeader = "-- Trennlinie --"
                        });

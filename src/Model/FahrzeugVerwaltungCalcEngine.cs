@@ -150,9 +150,9 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <param name="fahrzeugId">Fahrzeug Id</param>
 		/// <param name="startDatum"></param>
 		/// <param name="endDatum"></param>
-		/// <param name="waeherungsKuerzel">Waehrungskuerzel</param>
+		/// <param name="waehrungsKuerzel">Waehrungskuerzel</param>
 		/// <returns></returns>
-		public IEnumerable<IAuswertungFahrzeuge> GetMonatlicheKosten(int fahrzeugId, DateTime startDatum, DateTime endDatum, string waeherungsKuerzel)
+		public IEnumerable<IAuswertungFahrzeuge> GetMonatlicheKosten(int fahrzeugId, DateTime startDatum, DateTime endDatum, string waehrungsKuerzel)
 		{
 			var vdBenzinlist = DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>().Where(q => q.AutoTypID == fahrzeugId && q.Kaufdatum >= startDatum && q.Kaufdatum <= endDatum)
 				.OrderBy(q => q.Kaufdatum);
@@ -170,21 +170,21 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 				auswertungRecord.AbrechungsTag = date;
 				auswertungRecord.FahrzeugId = fahrzeugId;
 				auswertungRecord.Betrag += item.GesamtPreis.GetValueOrDefault();
-				auswertungRecord.Einheit = waeherungsKuerzel;
+				auswertungRecord.Einheit = waehrungsKuerzel;
 
 				summedCollection.Add(auswertungRecord);
 			}
 
-			return GroupByMonth(summedCollection, waeherungsKuerzel);
+			return GroupByMonth(summedCollection, waehrungsKuerzel);
 		}
 
 		/// <summary>
 		/// Gets the monatliche kosten.
 		/// </summary>
 		/// <param name="quittungen">List</param>
-		/// <param name="waeherungsKuerzel">Kuerzel</param>
+		/// <param name="waehrungsKuerzel">Kuerzel</param>
 		/// <returns>IEnumerable(AuswertungFahrzeuge)</returns>
-		public IEnumerable<IAuswertungFahrzeuge> GroupByMonth(IEnumerable<IAuswertungFahrzeuge> quittungen, string waeherungsKuerzel)
+		public IEnumerable<IAuswertungFahrzeuge> GroupByMonth(IEnumerable<IAuswertungFahrzeuge> quittungen, string waehrungsKuerzel)
 		{
 			var tmpList = new List<AuswertungFahrzeuge>();
 			foreach (var groupItem in quittungen.GroupBy(c => c.AbrechungsTag))
@@ -221,7 +221,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 					tmpAusw.AbrechungsTag = currentDate;
 					currentDate = currentDate.AddMonths(1);
 					tmpAusw.Betrag = 0;
-					tmpAusw.Einheit = waeherungsKuerzel;
+					tmpAusw.Einheit = waehrungsKuerzel;
 					tmpAusw.FahrzeugId = item.FahrzeugId;
 					tmp.Add(tmpAusw);
 				}
@@ -430,7 +430,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <param name="fahrzeugverwaltungCollectedData">Die berechneten Werte aus dem der Cache.</param>
 		/// <param name="allData">Alle Datensaetze.</param>
 		/// <returns>preis pro Hundert Kilometer und der liter pro hundert Kilometer</returns>
-		public FahrzeugverwaltungCollectedData GetKostenUndVerbrauchProHunderKm(List<VDAutoBenzin> selectedData, FahrzeugverwaltungCollectedData fahrzeugverwaltungCollectedData, List<VDAutoBenzin> allData)
+		public FahrzeugverwaltungCollectedData GetKostenUndVerbrauchProHundertKm(List<VDAutoBenzin> selectedData, FahrzeugverwaltungCollectedData fahrzeugverwaltungCollectedData, List<VDAutoBenzin> allData)
 		{
 			#region checks
 			if (allData == null || !allData.Any())

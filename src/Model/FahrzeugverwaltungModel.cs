@@ -41,11 +41,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
         public IEntityRepository<VDAutoBenzin> TankbelegRepository { get; set; }
 
         ///<summary>Initialisiert die Klasse.</summary>
-        public void Inti(IUnityContainer container)
+        public void Init(IUnityContainer container)
         {
             _container = container;
             SetFahrzeugRepository();
-            SetTankbelegtRepository();
+            SetTankbelegRepository();
         }
 
         ///<summary>Gibt die von der GUI benötigten kombinierten Daten zurück.</summary>
@@ -66,7 +66,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 
             var calcEngine = new FahrzeugVerwaltungCalcEngine();
             var filteredBelege = TankbelegRepository.Where(c => c.FahrzeugID == fahrzeug.VDAutoTypID).ToList();
-            fahrzeugverwaltungCollectedData = calcEngine.GetKostenUndVerbrauchProHunderKm(selectedBenzinBelege, fahrzeugverwaltungCollectedData, filteredBelege);
+            fahrzeugverwaltungCollectedData = calcEngine.GetKostenUndVerbrauchProHundertKm(selectedBenzinBelege, fahrzeugverwaltungCollectedData, filteredBelege);
             return fahrzeugverwaltungCollectedData;
         }
 
@@ -390,7 +390,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
         }
 
         ///<summary>Holt das Repository der Tankbelegdaten aus dem UnitOfWork.</summary>
-        protected virtual void SetTankbelegtRepository()
+        protected virtual void SetTankbelegRepository()
         {
             TankbelegRepository = DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>();
         }

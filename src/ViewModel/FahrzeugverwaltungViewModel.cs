@@ -86,7 +86,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
             GesamtHeader = "Gesamt [" + Hauswaehrung.Symbol + "]";
 
             Model = new FahrzeugverwaltungModel();
-            Model.Inti(Container);
+            Model.Init(Container);
 
             Tankbelege = new ObservableCollection<VDAutoBenzin>();
 

@@ -28,7 +28,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Tests
             Testumgebung.Beleg(unitOfWork, _fahrzeug, new DateTime(2026, 1, 1), 10500, 500, 40, 1.50m, true);
             _beleg2 = Testumgebung.Beleg(unitOfWork, _fahrzeug, new DateTime(2026, 1, 15), 10800, 300, 20, 1.60m, false);
             _beleg3 = Testumgebung.Beleg(unitOfWork, _fahrzeug, new DateTime(2026, 2, 1), 11000, 200, 30, 1.70m, true);
-            _model.Inti(new UnityContainer());
+            _model.Init(new UnityContainer());
         }
 
         [Fact]

@@ -32,9 +32,9 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             var waehrungsCache = DataProviderContainer.Resolve<IWaehrungsCache>();
 
-            var hauswaehungskuerzel = waehrungsCache.Hauswaehrung.Kuerzel;
+            var hauswaehrungskuerzel = waehrungsCache.Hauswaehrung.Kuerzel;
 
-            var calc = calcEngine.GetMonatlicheKosten(fahrzeugId,startDate.Value, endDate.Value,hauswaehungskuerzel);
+            var calc = calcEngine.GetMonatlicheKosten(fahrzeugId,startDate.Value, endDate.Value,hauswaehrungskuerzel);
 
             var list = calc.ToList(); 
 

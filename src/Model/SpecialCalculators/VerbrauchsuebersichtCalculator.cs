@@ -92,7 +92,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             var gesamtkosten = calcEngine.BerechneGesamt(listForGesamtpreis);
 
             var gesamtkostenKilometerGesamt = calcEngine.BerechneGesamt(listForKilometerGesamt);
-            var durchscnittspreisProLiter = calcEngine.GetDurchschnittspreisProLiter(listForMultiplicationLiterPreisLiter, gesamtkostenKilometerGesamt);
+            var durchschnittspreisProLiter = calcEngine.GetDurchschnittspreisProLiter(listForMultiplicationLiterPreisLiter, gesamtkostenKilometerGesamt);
             var list = new List<VDAutoBenzin>();
             var lastObject = belegeOrdered.LastOrDefault();
 
@@ -101,13 +101,13 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             {
                 var belegeFromReposi = DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>().Where(c => c.FahrzeugID == verbraucherId).ToList();
                 list.Add(lastObject);
-                averageverbrauch = calcEngine.GetKostenUndVerbrauchProHunderKm(list, new FahrzeugverwaltungCollectedData(), belegeFromReposi).VerbrauchDurchschnittsliter;
+                averageverbrauch = calcEngine.GetKostenUndVerbrauchProHundertKm(list, new FahrzeugverwaltungCollectedData(), belegeFromReposi).VerbrauchDurchschnittsliter;
             }
 
             GetLaufleistung(min.Value, max.Value, verbraucherId, listForUi, laufleistung, versicherungsbeginn);
             GetDurchschnittkmAndKosten(min.Value, max.Value, verbraucherId, listForUi);
 
-            listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Durchschnittlicher Literpreis", Einheit = _waehrungskuerzel, Wert = durchscnittspreisProLiter.DoRound(3) });
+            listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Durchschnittlicher Literpreis", Einheit = _waehrungskuerzel, Wert = durchschnittspreisProLiter.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Durchschnittlicher Verbrauch pro 100 km", Einheit = "Liter", Wert = averageverbrauch.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtverbrauch", Einheit = "Liter", Wert = gesamtkostenKilometerGesamt.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtkosten für Kraftstoff", Einheit = _waehrungskuerzel, Wert = gesamtkosten.DoRound(3) });
