@@ -120,20 +120,20 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung
         {
             var itemCollection = new List<RendazoMenuItem>();
 
-            var menuItem1 = new RendazoMenuItem()
+            var ansichtAnpassenItem = new RendazoMenuItem()
             {
                 Header = "Ansicht anpassen",
                 Command = _fahrzeugverwaltungViewModel.AnsichtAnpassenCommand
             };
 
-            itemCollection.Add(menuItem1);
+            itemCollection.Add(ansichtAnpassenItem);
 
-            var menuItem2 = new RendazoMenuItem()
+            var toolbarKonfigurierenItem = new RendazoMenuItem()
             {
                 Header = "Toolbar konfigurieren",
                 Command = _fahrzeugverwaltungViewModel.ShowToolbarConfigDialogCommand
             };
-            itemCollection.Add(menuItem2);
+            itemCollection.Add(toolbarKonfigurierenItem);
 
             var param =
                 new RegisterAnsichtMenuCommandParameter(this){RendazoMenuItems = itemCollection};

@@ -206,8 +206,8 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Dialog
         /// <param name="obj">The parameter is always ignored</param>
         private void NextBeleg_Execute(object obj)
         {
-            var beleg = CheckBeleg();
-            if (beleg && CreateAndSaveTankbelegDelegate != null)
+            var gueltig = CheckBeleg();
+            if (gueltig && CreateAndSaveTankbelegDelegate != null)
             {
                 _lockUpdateWarning = true;
                 // Wenn der Dialog für einen neuen Tankbeleg benutzt wird, kopieren wir den aktuellen Tankbeleg in state

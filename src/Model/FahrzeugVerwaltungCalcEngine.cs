@@ -46,12 +46,12 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <summary>
 		/// ps in kw
 		/// </summary>
-		/// <param name="kw">Anzahl PS</param>
+		/// <param name="ps">Anzahl PS</param>
 		/// <returns>Anzahl KW</returns>
-		public Int32 GetKwFromPs(Int32 kw)
+		public Int32 GetKwFromPs(Int32 ps)
 		{
 			{
-				var KwFromPS = (Int32)Math.Round(kw / KwToPsFaktor, 0);
+				var KwFromPS = (Int32)Math.Round(ps / KwToPsFaktor, 0);
 				return KwFromPS;
 			}
 		}
@@ -186,30 +186,30 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>IEnumerable(AuswertungFahrzeuge)</returns>
 		public IEnumerable<IAuswertungFahrzeuge> GroupByMonth(IEnumerable<IAuswertungFahrzeuge> quittungen, string waehrungsKuerzel)
 		{
-			var tmpList = new List<AuswertungFahrzeuge>();
+			var monatsSummen = new List<AuswertungFahrzeuge>();
 			foreach (var groupItem in quittungen.GroupBy(c => c.AbrechungsTag))
 			{
-				var tmpQuittung = new AuswertungFahrzeuge();
+				var monatsSumme = new AuswertungFahrzeuge();
 				foreach (var item in groupItem)
 				{
-					tmpQuittung.AbrechungsTag = item.AbrechungsTag;
-					tmpQuittung.Betrag = item.Betrag + tmpQuittung.Betrag;
-					tmpQuittung.Einheit = item.Einheit;
-					tmpQuittung.FahrzeugId = item.FahrzeugId;
+					monatsSumme.AbrechungsTag = item.AbrechungsTag;
+					monatsSumme.Betrag = item.Betrag + monatsSumme.Betrag;
+					monatsSumme.Einheit = item.Einheit;
+					monatsSumme.FahrzeugId = item.FahrzeugId;
 				}
 
-				tmpList.Add(tmpQuittung);
+				monatsSummen.Add(monatsSumme);
 			}
 
 			//Leere Monate auffüllen
 			var first = true;
 			var currentDate = DateTime.Now;
-			var tmp = new List<AuswertungFahrzeuge>();
-			foreach (var item in tmpList)
+			var alleMonate = new List<AuswertungFahrzeuge>();
+			foreach (var item in monatsSummen)
 			{
 				if (first)
 				{
-					tmp.Add(item);
+					alleMonate.Add(item);
 					currentDate = item.AbrechungsTag.AddMonths(1);
 					first = false;
 					continue;
@@ -217,20 +217,20 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 
 				while (currentDate < item.AbrechungsTag)
 				{
-					var tmpAusw = new AuswertungFahrzeuge();
-					tmpAusw.AbrechungsTag = currentDate;
+					var leererMonat = new AuswertungFahrzeuge();
+					leererMonat.AbrechungsTag = currentDate;
 					currentDate = currentDate.AddMonths(1);
-					tmpAusw.Betrag = 0;
-					tmpAusw.Einheit = waehrungsKuerzel;
-					tmpAusw.FahrzeugId = item.FahrzeugId;
-					tmp.Add(tmpAusw);
+					leererMonat.Betrag = 0;
+					leererMonat.Einheit = waehrungsKuerzel;
+					leererMonat.FahrzeugId = item.FahrzeugId;
+					alleMonate.Add(leererMonat);
 				}
 
-				tmp.Add(item);
+				alleMonate.Add(item);
 				currentDate = item.AbrechungsTag.AddMonths(1);
 			}
 
-			return tmp.OrderBy(c => c.AbrechungsTag);
+			return alleMonate.OrderBy(c => c.AbrechungsTag);
 		}
 
 		/// <summary>
@@ -413,14 +413,14 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>Average value.</returns>
 		public decimal GetDurchschnittspreisProLiter(List<decimal> decimalList, decimal gesamtLiter)
 		{
-			var min = new decimal();
+			var durchschnitt = new decimal();
 			if (decimalList == null || !decimalList.Any() || gesamtLiter == decimal.Zero)
 			{
-				return min;
+				return durchschnitt;
 			}
 
-			min = decimalList.Sum() / gesamtLiter;
-			return min;
+			durchschnitt = decimalList.Sum() / gesamtLiter;
+			return durchschnitt;
 		}
 
 		/// <summary>

@@ -117,13 +117,13 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
             var tripList = new List<decimal>();
             var preisProLiterList = new List<decimal>();
 			var gesamtPreisList = new List<decimal>();
-            foreach (var belege in selectedBenzinBelege)
+            foreach (var beleg in selectedBenzinBelege)
             {
-                literList.Add(belege.Liter.GetValueOrDefault());
-                ausgabenList.Add(belege.GesamtPreis.GetValueOrDefault());
-                tripList.Add(belege.Trip.GetValueOrDefault());
-                preisProLiterList.Add(belege.LiterPreis.GetValueOrDefault());
-				var gesamtPreis = belege.LiterPreis.GetValueOrDefault() * belege.Liter.GetValueOrDefault();
+                literList.Add(beleg.Liter.GetValueOrDefault());
+                ausgabenList.Add(beleg.GesamtPreis.GetValueOrDefault());
+                tripList.Add(beleg.Trip.GetValueOrDefault());
+                preisProLiterList.Add(beleg.LiterPreis.GetValueOrDefault());
+				var gesamtPreis = beleg.LiterPreis.GetValueOrDefault() * beleg.Liter.GetValueOrDefault();
 				gesamtPreisList.Add(gesamtPreis);
 			}
 

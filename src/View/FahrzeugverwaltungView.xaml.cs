@@ -26,8 +26,8 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.View
         {
             if (DataContext != null)
             {
-                var dokumentPropertyGridManager = new DockablePropertyGridManager();
-                dokumentPropertyGridManager.Init(this);
+                var dockablePropertyGridManager = new DockablePropertyGridManager();
+                dockablePropertyGridManager.Init(this);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
 using Rendazo.MeinGeld.Services.PocoEntities;
-using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
@@ -14,11 +13,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       {
          if (calcEngine == null || startDate == null || endDate == null)
          {
-            return new CollectedDataClass();
+            return new AuswertungFahrzeugeCollectedData();
          }
          var data = calcEngine.GetBenzinPreisEntwicklung(fahrzeugOrKraftstoffId, startDate.Value, endDate.Value, isKraftstoff).ToList();
 
-         var collectedData = new CollectedDataClass();
+         var collectedData = new AuswertungFahrzeugeCollectedData();
          collectedData.AddData(data);
          collectedData.SortData(p => p.AbrechungsTag);
          return collectedData;

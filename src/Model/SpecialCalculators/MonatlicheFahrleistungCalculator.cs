@@ -87,15 +87,15 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
                     }
 
-                    var first2 = GetFirstOfMonth(beginn.Value);
+                    var firstOfMonth = GetFirstOfMonth(beginn.Value);
 
-                    if (!months.TryGetValue(first2, out var innerValue))
+                    if (!months.TryGetValue(firstOfMonth, out var monthValue))
 
                     {
 
-                        innerValue = new MonthValue();
+                        monthValue = new MonthValue();
 
-                        months.Add(first2, innerValue);
+                        months.Add(firstOfMonth, monthValue);
 
                     }
 
@@ -105,7 +105,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
                     {
 
-                        innerValue.Betrag += value / 1440 * (decimal)diff.TotalMinutes;
+                        monthValue.Betrag += value / 1440 * (decimal)diff.TotalMinutes;
 
                     }
 

@@ -4,7 +4,6 @@ using Rendazo.MeinGeld.Services.PocoEntities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
@@ -28,11 +27,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       {
          if (calcEngine == null || startDate == null || endDate == null)
          {
-            return new CollectedDataClass();
+            return new AuswertungFahrzeugeCollectedData();
          }
          var data = GetTaeglicheFahrleistung(fahrzeugId, startDate.Value, endDate.Value).ToList();
 
-         var collectedData = new CollectedDataClass();
+         var collectedData = new AuswertungFahrzeugeCollectedData();
          collectedData.AddData(data);
          collectedData.SortData(p => p.AbrechungsTag);
          return collectedData;
@@ -40,27 +39,27 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
       public IEnumerable<IAuswertungFahrzeuge> GetTaeglicheFahrleistung(int fahrzeugId, DateTime startDatum, DateTime endDatum)
       {
-         var autoBenzinItemsUniqueDates = DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>().Where(q => q.AutoTypID == fahrzeugId).Where(q => q.Kaufdatum != null).OrderBy(q => q.Kaufdatum);
+         var autoBenzinItems = DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>().Where(q => q.AutoTypID == fahrzeugId).Where(q => q.Kaufdatum != null).OrderBy(q => q.Kaufdatum);
 
-         var tankItemsByDate = autoBenzinItemsUniqueDates.Where(q => q.Kaufdatum < startDatum).ToList();
-         var autoBenzinItemsInRange = autoBenzinItemsUniqueDates.Where(q => q.Kaufdatum >= startDatum && q.Kaufdatum <= endDatum).ToList();
-         var tankItemsByDateAfter = autoBenzinItemsUniqueDates.Where(q => q.Kaufdatum > endDatum).ToList();
+         var tankItemsBefore = autoBenzinItems.Where(q => q.Kaufdatum < startDatum).ToList();
+         var autoBenzinItemsInRange = autoBenzinItems.Where(q => q.Kaufdatum >= startDatum && q.Kaufdatum <= endDatum).ToList();
+         var tankItemsAfter = autoBenzinItems.Where(q => q.Kaufdatum > endDatum).ToList();
 
 
 
-         if (tankItemsByDate.Any())
+         if (tankItemsBefore.Any())
          {
-            autoBenzinItemsInRange.Insert(0, tankItemsByDate.LastOrDefault());
+            autoBenzinItemsInRange.Insert(0, tankItemsBefore.LastOrDefault());
          }
 
-         if (tankItemsByDateAfter.Any())
+         if (tankItemsAfter.Any())
          {
-            autoBenzinItemsInRange.Add(tankItemsByDateAfter.FirstOrDefault());
+            autoBenzinItemsInRange.Add(tankItemsAfter.FirstOrDefault());
          }
 
 
-         var autoBenzinItemsUniqueDates2 = autoBenzinItemsInRange.GroupBy(p => p.Kaufdatum?.Date ?? default(DateTime));
-         var tripItems = GetRelevantTrips(autoBenzinItemsUniqueDates2).ToList();
+         var autoBenzinItemsUniqueDates = autoBenzinItemsInRange.GroupBy(p => p.Kaufdatum?.Date ?? default(DateTime));
+         var tripItems = GetRelevantTrips(autoBenzinItemsUniqueDates).ToList();
 
 
 
@@ -78,12 +77,12 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
          if (answerList.Any())
          {
-            if (tankItemsByDate.Any())
+            if (tankItemsBefore.Any())
             {
                answerList.First().AbrechungsTag = startDatum;
             }
 
-            if (tankItemsByDateAfter.Any())
+            if (tankItemsAfter.Any())
             {
                answerList.Last().AbrechungsTag = endDatum;
             }
@@ -95,11 +94,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       {
          var tripList = new List<Trip>();
 
-         foreach (var dateTime in autoBenzinItemsUniqueDates)
+         foreach (var dateGroup in autoBenzinItemsUniqueDates)
          {
-            if (dateTime.Count() == 1 && dateTime.FirstOrDefault() != null)
+            if (dateGroup.Count() == 1 && dateGroup.FirstOrDefault() != null)
             {
-               var item = dateTime.FirstOrDefault();
+               var item = dateGroup.FirstOrDefault();
                if (item == null || item.Kaufdatum == null)
                {
                   continue;
@@ -115,7 +114,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             }
             else
             {
-               var orderedDatas = dateTime.OrderBy(p => p.Kaufdatum).ThenBy(p => p.KilometerGesamt);
+               var orderedDatas = dateGroup.OrderBy(p => p.Kaufdatum).ThenBy(p => p.KilometerGesamt);
                var first = orderedDatas.FirstOrDefault();
                var last = orderedDatas.LastOrDefault();
                if (first != null && last != null)

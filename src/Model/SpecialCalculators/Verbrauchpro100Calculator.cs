@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
-using CollectedDataClass = Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators.AuswertungFahrzeugeCollectedData;
 
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 {
@@ -12,11 +11,11 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       {
          if (calcEngine == null || startDate == null || endDate == null)
          {
-            return new CollectedDataClass();
+            return new AuswertungFahrzeugeCollectedData();
          }
          var data = calcEngine.GetVerbrauchpro100(fahrzeugId, startDate.Value, endDate.Value).ToList();
 
-         var collectedData = new CollectedDataClass();
+         var collectedData = new AuswertungFahrzeugeCollectedData();
          collectedData.AddData(data);
          collectedData.SortData(p => p.AbrechungsTag);
          return collectedData;

@@ -76,14 +76,14 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             var listForTripCalculation = new List<decimal>();
             var listForGesamtpreis = new List<decimal>();
 
-            var listForKilometerGesamt = new List<decimal>();
+            var listForLiter = new List<decimal>();
             var listForMultiplicationLiterPreisLiter = new List<decimal>();
 
             foreach (var vdAutoBenzin in belegeOrdered)
             {
                 listForTripCalculation.Add(vdAutoBenzin.Trip ?? 0);
                 listForGesamtpreis.Add(vdAutoBenzin.GesamtPreis ?? 0);
-                listForKilometerGesamt.Add(vdAutoBenzin.Liter ?? 0);
+                listForLiter.Add(vdAutoBenzin.Liter ?? 0);
                 var gesamtKosten = (vdAutoBenzin.LiterPreis ?? 0) * (vdAutoBenzin.Liter ?? 0);
                 listForMultiplicationLiterPreisLiter.Add(gesamtKosten);
             }
@@ -91,8 +91,8 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             var gesamtKilometerUmgerechnet = calcEngine.BerechneGesamt(listForTripCalculation);
             var gesamtkosten = calcEngine.BerechneGesamt(listForGesamtpreis);
 
-            var gesamtkostenKilometerGesamt = calcEngine.BerechneGesamt(listForKilometerGesamt);
-            var durchschnittspreisProLiter = calcEngine.GetDurchschnittspreisProLiter(listForMultiplicationLiterPreisLiter, gesamtkostenKilometerGesamt);
+            var gesamtLiter = calcEngine.BerechneGesamt(listForLiter);
+            var durchschnittspreisProLiter = calcEngine.GetDurchschnittspreisProLiter(listForMultiplicationLiterPreisLiter, gesamtLiter);
             var list = new List<VDAutoBenzin>();
             var lastObject = belegeOrdered.LastOrDefault();
 
@@ -109,7 +109,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Durchschnittlicher Literpreis", Einheit = _waehrungskuerzel, Wert = durchschnittspreisProLiter.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Durchschnittlicher Verbrauch pro 100 km", Einheit = "Liter", Wert = averageverbrauch.DoRound(3) });
-            listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtverbrauch", Einheit = "Liter", Wert = gesamtkostenKilometerGesamt.DoRound(3) });
+            listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtverbrauch", Einheit = "Liter", Wert = gesamtLiter.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtkosten für Kraftstoff", Einheit = _waehrungskuerzel, Wert = gesamtkosten.DoRound(3) });
             listForUi.Add(new VerbrauchsuebersichtKats { Bezeichnung = "Gesamtkilometerleistung", Einheit = "km", Wert = gesamtKilometerUmgerechnet.DoRound(3) });
             return listForUi;
@@ -217,8 +217,8 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             if (totalminutes > 0)
             {
-                var kmProMinute = totalKm * 1440 / totalminutes;
-                var jahresLeistung = kmProMinute * 365;
+                var kmProTag = totalKm * 1440 / totalminutes;
+                var jahresLeistung = kmProTag * 365;
                 return jahresLeistung;
             }
 
@@ -259,14 +259,14 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
             var isFirst = true;
             var isSecond = false;
 
-            var firstOf = allBelegeBetweenTime.LastOrDefault();
-            var lastOf = allBelegeBetweenTime.FirstOrDefault();
+            var lastOf = allBelegeBetweenTime.LastOrDefault();
+            var firstOf = allBelegeBetweenTime.FirstOrDefault();
             decimal totalKmToCalculate = 0;
 
 
             decimal totalPriceToCalculate = 0;
 
-            if (firstOf != null && lastOf != null)
+            if (lastOf != null && firstOf != null)
             {
                 foreach (var vdAutoBenzin in allBelegeBetweenTime)
                 {
@@ -287,34 +287,34 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
                     }
                 }
 
-                totalKmToCalculate = (firstOf.KilometerGesamt ?? 0) - totalKmToCalculate;
+                totalKmToCalculate = (lastOf.KilometerGesamt ?? 0) - totalKmToCalculate;
             }
 
-            if (lastOf != null && lastOf.Tankdatum >= start)
+            if (firstOf != null && firstOf.Tankdatum >= start)
             {
-                totalKmToCalculate += lastOf.Trip ?? 0;
-                start = lastOf.Tankdatum ?? DateTime.Now;
-                totalPriceToCalculate += lastOf.GesamtPreis ?? 0;
+                totalKmToCalculate += firstOf.Trip ?? 0;
+                start = firstOf.Tankdatum ?? DateTime.Now;
+                totalPriceToCalculate += firstOf.GesamtPreis ?? 0;
                 startOfLastbeleg = start;
             }
             else
             {
-                if (lastOf?.Tankdatum < start)
+                if (firstOf?.Tankdatum < start)
                 {
-                    startOfLastbeleg = lastOf.Tankdatum ?? DateTime.Now;
+                    startOfLastbeleg = firstOf.Tankdatum ?? DateTime.Now;
                 }
             }
 
-            if (firstOf != null && firstOf.Tankdatum <= end)
+            if (lastOf != null && lastOf.Tankdatum <= end)
             {
-                end = firstOf.Tankdatum ?? DateTime.Now;
+                end = lastOf.Tankdatum ?? DateTime.Now;
                 endofLastBeleg = end;
             }
             else
             {
-                if (firstOf?.Tankdatum > end)
+                if (lastOf?.Tankdatum > end)
                 {
-                    endofLastBeleg = firstOf.Tankdatum ?? DateTime.Now;
+                    endofLastBeleg = lastOf.Tankdatum ?? DateTime.Now;
                 }
             }
 
