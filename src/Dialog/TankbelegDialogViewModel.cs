@@ -680,7 +680,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Dialog
         /// </summary>
         private void SetKategorien()
         {
-            Baum = DataProviderContainer.DefaultUnitOfWork.GetRepository<Baum>().FirstOrDefault(b => b.BaumID == 1);
+            Baum = DataProviderContainer.DefaultUnitOfWork.GetRepository<Baum>().FirstOrDefault(b => b.BaumID == (int)CategoryTrees.Kategorien);
         }
 
         #endregion DALArbeit

@@ -353,7 +353,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
                     report.ExportToPdf(fileName);
                     var res = HinweisProvider.Show(HinweisKonstanten.HErstelltesDokumentOeffnen);
 
-                    if (res == 4)
+                    if (res == HinweisProvider.Ja)
                     {
                         try
                         {

@@ -105,7 +105,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
                     {
 
-                        monthValue.Betrag += value / 1440 * (decimal)diff.TotalMinutes;
+                        monthValue.Betrag += value / FahrzeugVerwaltungCalcEngine.MinutesPerDay * (decimal)diff.TotalMinutes;
 
                     }
 

@@ -158,13 +158,13 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
                var timeSpan = dtEnd.Subtract(dtFirst);
                if (timeSpan.TotalMinutes > 0)
                {
-                  if (ForDisplay && timeSpan.TotalMinutes < 1440)
+                  if (ForDisplay && timeSpan.TotalMinutes < FahrzeugVerwaltungCalcEngine.MinutesPerDay)
                   {
                      auswertungItem.Betrag = 1.0m * totalKm;
                   }
                   else
                   {
-                     auswertungItem.Betrag = 1.0m * totalKm / (decimal)timeSpan.TotalMinutes * 1440;
+                     auswertungItem.Betrag = 1.0m * totalKm / (decimal)timeSpan.TotalMinutes * FahrzeugVerwaltungCalcEngine.MinutesPerDay;
                   }
                }
 

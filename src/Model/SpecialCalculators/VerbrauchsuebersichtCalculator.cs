@@ -217,7 +217,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             if (totalminutes > 0)
             {
-                var kmProTag = totalKm * 1440 / totalminutes;
+                var kmProTag = totalKm * FahrzeugVerwaltungCalcEngine.MinutesPerDay / totalminutes;
                 var jahresLeistung = kmProTag * 365;
                 return jahresLeistung;
             }
