@@ -37,10 +37,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>Anzahl PS</returns>
 		public Int32 GetPsFromKw(Int32 kw)
 		{
-			{
-				var psFromKw = (Int32)(kw * KwToPsFaktor).DoRound();
-				return psFromKw;
-			}
+			return (Int32)(kw * KwToPsFaktor).DoRound();
 		}
 
 		/// <summary>
@@ -50,10 +47,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>Anzahl KW</returns>
 		public Int32 GetKwFromPs(Int32 ps)
 		{
-			{
-				var KwFromPS = (Int32)Math.Round(ps / KwToPsFaktor, 0);
-				return KwFromPS;
-			}
+			return (Int32)Math.Round(ps / KwToPsFaktor, 0);
 		}
 
 		/// <summary>
@@ -65,29 +59,16 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>Auswertung</returns>
 		public IEnumerable<IAuswertungFahrzeuge> GetVerbrauchpro100(int fahrzeugId, DateTime startDatum, DateTime endDatum)
 		{
-			var vdBenzinlist =
-				DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>()
+			return DataProviderContainer.DefaultUnitOfWork.GetRepository<VDAutoBenzin>()
 					.Where(q => q.Kaufdatum != null && q.AutoTypID == fahrzeugId)
 					.OrderBy(q => q.Kaufdatum)
 					.Select(item => new { item, dateTime = item.Kaufdatum })
 					.Where(a => a.dateTime.HasValue)
-					.Where(a =>
-						{
-							var dt = a.dateTime;
-							var d = startDatum;
-							return dt >= d;
-						})
-					.Where(a =>
-						{
-							var dt = a.dateTime;
-							var d = endDatum;
-							return dt <= d;
-						})
+					.Where(a => a.dateTime >= startDatum)
+					.Where(a => a.dateTime <= endDatum)
 					.Select(a => new AuswertungFahrzeuge { AbrechungsTag = a.dateTime.Value, FahrzeugId = fahrzeugId, Betrag = a.item.literPro100.GetValueOrDefault(), Einheit = "l" })
 					.Cast<IAuswertungFahrzeuge>()
 					.ToList();
-
-			return vdBenzinlist;
 		}
 
 		/// <summary>
@@ -121,27 +102,14 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 					.OrderBy(q => q.Kaufdatum);
 			}
 
-			var vdBenzinFilled = vdBenzinlist
+			return vdBenzinlist
 				.Select(item => new { item, dateTime = item.Kaufdatum })
 				.Where(a => a.dateTime.HasValue)
-				.Where(a =>
-					{
-						var dt = a.dateTime;
-						var d = startDatum;
-						return dt >= d;
-					})
-				.Where(a =>
-					{
-						var dt = a.dateTime;
-						var d = endDatum;
-						return dt <= d;
-					})
+				.Where(a => a.dateTime >= startDatum)
+				.Where(a => a.dateTime <= endDatum)
 				.Select(a => new AuswertungFahrzeuge { AbrechungsTag = a.dateTime.Value, FahrzeugId = fahrzeugOrKraftstoffId, Betrag = a.item.LiterPreis.GetValueOrDefault(), Einheit = hauswaehrung.Symbol })
 				.ToList()
 				.Cast<IAuswertungFahrzeuge>();
-
-			return vdBenzinFilled;
-
 		}
 
 		/// <summary>
@@ -494,7 +462,6 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 						{
 							fahrzeugverwaltungCollectedData.MinPreisProHundertKm = eur / (trip / 100);
 							fahrzeugverwaltungCollectedData.MaxPreisProHundertKm = fahrzeugverwaltungCollectedData.MinPreisProHundertKm;
-							fahrzeugverwaltungCollectedData.PreisProHundertKm = fahrzeugverwaltungCollectedData.MinPreisProHundertKm;
 							fahrzeugverwaltungCollectedData.PreisProHundertKm = fahrzeugverwaltungCollectedData.MinPreisProHundertKm;
 						}
 
@@ -872,16 +839,14 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
 		/// <returns>List of kategorien</returns>
 		internal virtual IEnumerable<Kategorie> GetKategorie()
 		{
-			var ret = DataProviderContainer.DefaultUnitOfWork.GetRepository<Kategorie>().GetAll();
-			return ret;
+			return DataProviderContainer.DefaultUnitOfWork.GetRepository<Kategorie>().GetAll();
 		}
 
 		/// <summary>Gets the buchungen.</summary>
 		/// <returns>List of buchungen</returns>
 		internal virtual IEnumerable<Buchung> GetBuchungen()
 		{
-			var allBuchungen = DataProviderContainer.DefaultUnitOfWork.GetRepository<Buchung>().GetAll();
-			return allBuchungen;
+			return DataProviderContainer.DefaultUnitOfWork.GetRepository<Buchung>().GetAll();
 		}
 		#endregion
 	}

@@ -145,7 +145,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
             var popupArgs = new PopupArgs("Neues Fahrzeug")
             {
                 CanResize = false,
-                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
+                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico"))
             };
 
             using (var fahrzeugDialogViewModel = new FahrzeugDialogViewModel())
@@ -175,7 +175,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
             var popupArgs = new PopupArgs("Fahrzeug bearbeiten")
             {
                 CanResize = false,
-                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
+                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico"))
             };
 
             using (var fahrzeugDialogViewModel = new FahrzeugDialogViewModel())
@@ -236,7 +236,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
             var popupArgs = new PopupArgs("Neuer Tankbeleg")
             {
                 CanResize = false,
-                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
+                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico"))
             };
 
             using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(isNew: true, forMobse: false, CreateAndSaveTankbeleg))
@@ -275,7 +275,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
             var popupArgs = new PopupArgs("Tankbeleg bearbeiten")
             {
                 CanResize = false,
-                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
+                Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico"))
             };
 
             using (var tankbelegDialogViewModel = new TankbelegDialogViewModel(false, false))
@@ -522,7 +522,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model
                 var popupArgs = new PopupArgs("Neuer Tankbeleg")
                 {
                     CanResize = false,
-                    Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico")) as System.Windows.Media.ImageSource
+                    Icon = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("pack://application:,,,/MG_MAINICON.ico"))
                 };
                 var fahrzeug = FahrzeugRepository.FirstOrDefault(f => f.VDAutoTypID == tankbeleg.FahrzeugID);
                 if (fahrzeug == null) return false;

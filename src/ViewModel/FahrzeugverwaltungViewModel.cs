@@ -1071,7 +1071,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.ViewModel
         {
             if (e.FilterType == FilterTypes.Fahrzeug)
             {
-                SelectedFahrzeug = ((e.SelectedItem as FahrzeugWithKraftstoff)!)?.Fahrzeug;
+                SelectedFahrzeug = (e.SelectedItem as FahrzeugWithKraftstoff)?.Fahrzeug;
             }
         }
 

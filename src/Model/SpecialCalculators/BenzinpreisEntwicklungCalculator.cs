@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Fahrzeuge;
+using Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten;
 using Rendazo.MeinGeld.Services.PocoEntities;
 
 namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
@@ -29,12 +30,12 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       public AuswertungFahrzeugeCollectedData()
       {
          Data = new List<IAuswertungFahrzeuge>();
-         ExtraData = new List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten>();
-         UebersichtVerbrauchKostenData = new List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten>();
+         ExtraData = new List<IAuswertungTabelleBerechnungForNebenkosten>();
+         UebersichtVerbrauchKostenData = new List<IAuswertungTabelleBerechnungForNebenkosten>();
       }
 
 
-      public List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> ExtraData { get; private set; }
+      public List<IAuswertungTabelleBerechnungForNebenkosten> ExtraData { get; private set; }
       public List<IAuswertungFahrzeuge> Data { get; private set; }
 
       public void SortData<TKey>(Func<IAuswertungFahrzeuge, TKey> keySelector)
@@ -43,18 +44,18 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
       }
 
 
-      public void AddData(System.Collections.Generic.IEnumerable<IAuswertungFahrzeuge> data)
+      public void AddData(IEnumerable<IAuswertungFahrzeuge> data)
       {
          Data.AddRange(data);
       }
 
-      public void AddExtraData(System.Collections.Generic.IEnumerable<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> extraData)
+      public void AddExtraData(IEnumerable<IAuswertungTabelleBerechnungForNebenkosten> extraData)
       {
          ExtraData.AddRange(extraData);
       }
 
-      public List<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> UebersichtVerbrauchKostenData { get; private set; }
-      public void AddUebersichtVerbrauchKostenData(System.Collections.Generic.IEnumerable<Rendazo.MeinGeld.Services.Auswertung.Interfaces.Nebenkosten.IAuswertungTabelleBerechnungForNebenkosten> uebersichtVerbrauchKostenData)
+      public List<IAuswertungTabelleBerechnungForNebenkosten> UebersichtVerbrauchKostenData { get; private set; }
+      public void AddUebersichtVerbrauchKostenData(IEnumerable<IAuswertungTabelleBerechnungForNebenkosten> uebersichtVerbrauchKostenData)
       {
          UebersichtVerbrauchKostenData.AddRange(uebersichtVerbrauchKostenData);
       }

@@ -29,9 +29,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             }
 
-            var calc = GetMonatlicheFahrleistung(fahrzeugId, startDate.Value, endDate.Value);
-
-            var list = calc.ToList();
+            var list = GetMonatlicheFahrleistung(fahrzeugId, startDate.Value, endDate.Value).ToList();
 
             AuswertungFahrzeugeCollectedData data = new AuswertungFahrzeugeCollectedData();
 

@@ -34,9 +34,7 @@ namespace Rendazo.MeinGeld.Modules.Fahrzeugverwaltung.Model.SpecialCalculators
 
             var hauswaehrungskuerzel = waehrungsCache.Hauswaehrung.Kuerzel;
 
-            var calc = calcEngine.GetMonatlicheKosten(fahrzeugId,startDate.Value, endDate.Value,hauswaehrungskuerzel);
-
-            var list = calc.ToList(); 
+            var list = calcEngine.GetMonatlicheKosten(fahrzeugId,startDate.Value, endDate.Value,hauswaehrungskuerzel).ToList();
 
             var data = new AuswertungFahrzeugeCollectedData();
 
